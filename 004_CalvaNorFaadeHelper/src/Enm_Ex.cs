@@ -1,0 +1,18 @@
+namespace CalvaNor.FaçadeHelper
+{
+	/// <summary>
+	/// This enum determines, whether a function should throw exception or not.
+	/// </summary>
+	public enum Enm_Ex
+	{
+		/// <summary>
+		/// Do not throw exception.
+		/// </summary>
+		dont_throw_exception,
+
+		/// <summary>
+		/// Throw exception.
+		/// </summary>
+		throw_exception
+	}
+}

@@ -1,0 +1,33 @@
+namespace CalvaNor.FaçadeHelper
+{
+	/// <summary>
+	/// This enum defines the status of the merely final stage of initialization of Facade.
+	/// </summary>
+	public enum Enm_FinishingStatus
+	{
+		/// <summary>
+		/// Facade has not yet been finished.
+		/// </summary>
+		Not_finished,
+
+		/// <summary>
+		/// Facade is being finished.
+		/// </summary>
+		Finishing,
+
+		/// <summary>
+		/// Facade has been finished.
+		/// </summary>
+		Finished,
+
+		/// <summary>
+		/// Finishing of Facade failed.
+		/// </summary>
+		Finishing_failed,
+
+		/// <summary>
+		/// Finishing status could not be retrieved.
+		/// </summary>
+		Unknown_error_retrieving_status
+	}
+}
