@@ -13,6 +13,9 @@ namespace CalvaNor.FaçadeHelper
 		/// <summary>
 		/// Throw exception.
 		/// </summary>
-		throw_exception
+		throw_exception,
+
+		// Names of other versions, each the value with the same meaning
+		MitException = throw_exception
 	}
 }

@@ -366,6 +366,23 @@ namespace CalvaNor.FaçadeHelper
 		/// Undefined error.
 		/// </summary>
 		[EnumMember]
-		Error_other = 99999
+		Error_other = 99999,
+
+		// Names of other versions, each the value with the same meaning
+		Exception = Error_other,
+		ExNotImplemented = Error_not_implemented,
+		ExOperationNotSupported = Error_invalid_operation,
+		ExInvalidValue = Error_invalid_arguments,
+		ExInvalidCast = Error_invalid_cast,
+		IndexOutOfRange = Error_index_out_of_range,
+		OperationExecutedTwice_NO_AUDIO_CAN_BE_PLAYED = Error_single_operation_executed_twice,
+		Master_Mute_SetVolume_ERROR = Error_setting_volume_failed_partially__up_to_master_mute,
+		Master_Volume_SetVolume_ERROR = Error_setting_volume_failed_partially__up_to_master_volume,
+		Channel_Volume_SetVolume_ERROR = Error_setting_volume_failed_partially__up_to_channel_volume,
+		Session_Mute_SetVolume_ERROR = Error_setting_volume_failed_partially__up_to_session_mute,
+		Session_Volume_SetVolume_ERROR = Error_setting_volume_failed_partially__up_to_session_volume,
+		Session_Channel_Volume_SetVolume_ERROR = Error_setting_volume_failed_partially__up_to_session_channel_volume,
+		Success = OK,
+		Ok = OK
 	}
 }

@@ -1,3 +1,5 @@
+using CalvaNor.Hardware;
+using CalvaNor.Base;
 using System;
 using System.Runtime.Serialization;
 using System.Text;

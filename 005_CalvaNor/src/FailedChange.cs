@@ -1,3 +1,4 @@
+using CalvaNor.Hardware;
 using System;
 using System.Runtime.Serialization;
 using System.Threading;

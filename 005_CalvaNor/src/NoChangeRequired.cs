@@ -1,3 +1,4 @@
+using CalvaNor.Hardware;
 using System.Runtime.Serialization;
 
 

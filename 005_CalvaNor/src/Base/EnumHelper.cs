@@ -11,7 +11,7 @@ namespace CalvaNor.Base
         /// Valid means the value equals a declared member. Combined flag values that are not
         /// declared themselves return false.
         /// </summary>
-        public static bool IsValidEnumValue<T>(T enumValue) where T : struct
+        public static bool IsValidEnumValue<T>(this T enumValue) where T : struct
         {
             try
             {

@@ -9,7 +9,6 @@ using System.IO;
 using System.Globalization;
 using System.Diagnostics;
 using System.ServiceModel;
-using SC_Interfaces.SoundcardFacade;
 
 namespace CalvaNor.Base
 {

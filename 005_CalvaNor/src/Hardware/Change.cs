@@ -71,8 +71,10 @@ namespace CalvaNor.Hardware {
         Standard_Volume_for_Init_Maximum = 2,
 
         [EnumMember]
-        Standard_Volume_for_Finish = 3
+        Standard_Volume_for_Finish = 3,
 
+        // Names of other versions, each the value with the same meaning
+        Standard = Given_Volume
     }
 
     [DataContract]
