@@ -4,14 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using CalvaNorFacade;
 using NAudio.Gui;
-using Newtonsoft.Json.Linq;
-using smartALF.audioHandler;
-using smartALF.audioHandler.speechTest;
 using smartALF.CustomUserControl;
 using smartALF.CustomUiControls;
-using smartALF.CustomWindow;
 using smartALF.Model;
 using ProgressBar = System.Windows.Controls.ProgressBar;
 

@@ -1,13 +1,8 @@
 #pragma warning disable IDE0051 // Private Mitglied ist unverwendet
 #pragma warning disable IDE0060 // Nicht verwendete Parameter entfernen
-using ACAM_Hardware.Jupiter;
-using INIFileParser.Model;
-using Learning_List_Library;
-using LittleHelpers_Shared;
 using smartALF.CustomUiControls;
 using smartALF.CustomUserControl;
 using smartALF.Helpers;
-using smartALF.Hit_Rem;
 using smartALF.Model;
 using smartALF.Properties;
 using smartALF.Revoloud;
@@ -22,8 +17,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using CalvaNorFassade_NET;
-using Wordconfig = Learning_List_Library.Constants.WordConfig;
 using Page = smartALF.Model.Page;
 namespace smartALF
 {

@@ -7,9 +7,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using smartALF.Events;
 using smartALF.Properties;
-using smartALF.Hardware.Calculator;
+using static smartALF.Hardware.Calculator;
 
 namespace smartALF.ALFSteps
 {

@@ -1,12 +1,10 @@
 using smartALF.CustomUserControl.ALFCustomControls;
-using smartALF.Enums;
 using smartALF.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Wizard;
 
 namespace smartALF.ALFSteps
 {

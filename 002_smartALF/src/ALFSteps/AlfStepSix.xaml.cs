@@ -14,7 +14,7 @@ using NAudio;
 using NAudio.Wave;
 using smartALF.Helpers;
 using smartALF.Hardware;
-using smartALF.Hardware.FTDIHelper;
+using static smartALF.Hardware.FTDIHelper;
 using smartALF.Properties;
 using Timer = System.Timers.Timer;
 using Path = System.IO.Path;

@@ -5,7 +5,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using static smartALF.SoundcardHandling.Interfaces;
 using System.Windows.Input;
 
 namespace smartALF.ALFSteps

@@ -11,7 +11,7 @@ using System.Timers;
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
 using smartALF.Hardware;
-using smartALF.Hardware.FTDIHelper;
+using static smartALF.Hardware.FTDIHelper;
 using smartALF.Helpers;
 using smartALF.Properties;
 using MessageBox = System.Windows.MessageBox;

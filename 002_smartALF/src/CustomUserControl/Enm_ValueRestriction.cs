@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using smartALF.Models;
 using System.Windows.Controls.Primitives;
 
 namespace smartALF.CustomUserControl

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using smartALF.Helpers;
-using smartALF.Hardware.Calculator;
+using static smartALF.Hardware.Calculator;
 
 namespace smartALF.CustomUserControl
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using smartALF.CustomUserControl.SettingsPages;
-using smartALF.HelperClasses;
 
 namespace smartALF.CustomUserControl
 {

@@ -1,6 +1,6 @@
 using smartALF.CustomUserControl.SettingsPages;
 using smartALF.Helpers;
-using smartALF.Hardware.Calculator;
+using static smartALF.Hardware.Calculator;
 using smartALF.Revoloud;
 using System.Diagnostics;
 using System.Threading.Tasks;

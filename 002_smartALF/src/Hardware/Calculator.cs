@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using CalvaNorFacadeBase;
 using smartALF.Helpers;
 using System.Windows.Threading;
-using CalvaNorFassadeBase.Agent;
 using System.IO;
 using System.Reflection;
 

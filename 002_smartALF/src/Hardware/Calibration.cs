@@ -1,6 +1,4 @@
-using Calculator;
-using FTDIHelper;
-using ManuProg;
+using static smartALF.Hardware.Calculator;
 using NAudio.Wave;
 using smartALF.Helpers;
 using smartALF.Revoloud;

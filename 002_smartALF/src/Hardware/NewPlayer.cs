@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using FTDIHelper;
+using static smartALF.Hardware.FTDIHelper;
 using NAudio;
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;

@@ -5,11 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Net.NetworkInformation;
-using smartALF.Statics;
 using smartALF;
 using smartALF.Helpers;
 using smartALF.Hardware;
-using CalvaNorFacadeBase;
 
 namespace smartALF.Hardware
 {

@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using static SmartAlfExtensions;
+using static smartALF.Helpers.SmartAlfExtensions;
 
 namespace smartALF.Helpers
 {

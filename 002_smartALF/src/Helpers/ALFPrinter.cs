@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using SmartALF;
 using System.Threading.Tasks;
 using smartALF.CustomUserControl;
 using System.Threading;

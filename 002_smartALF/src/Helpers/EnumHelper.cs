@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using static SmartAlfExtensions;
+using static smartALF.Helpers.SmartAlfExtensions;
 
 namespace smartALF.Helpers
 {

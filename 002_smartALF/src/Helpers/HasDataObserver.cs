@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using static smartALF.Enm_HasDataStatus;
+using static smartALF.Helpers.Enm_HasDataStatus;
 
 namespace smartALF.Helpers
 {

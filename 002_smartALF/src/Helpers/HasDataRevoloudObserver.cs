@@ -1,4 +1,4 @@
-using static smartALF.Enm_HasDataStatus;
+using static smartALF.Helpers.Enm_HasDataStatus;
 using System.Threading;
 
 namespace smartALF.Helpers

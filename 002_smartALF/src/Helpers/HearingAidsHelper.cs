@@ -1,6 +1,5 @@
 using IniParser;
 using IniParser.Model;
-using Revoloud;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

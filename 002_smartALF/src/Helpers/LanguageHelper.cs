@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using static SmartAlfExtensions;
+using static smartALF.Helpers.SmartAlfExtensions;
 
 namespace smartALF.Helpers
 {

@@ -1,7 +1,4 @@
-using smartALF.Extensions;
 using smartALF.Hardware;
-using smartALF.Logging;
-using smartALF.Models;
 using smartALF.Helpers;
 using System;
 using System.ComponentModel;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using static SmartAlfExtensions;
+using static smartALF.Helpers.SmartAlfExtensions;
 using smartALF.Hardware;
 namespace smartALF.Helpers
 {

@@ -6,7 +6,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using smartALF.CustomUiControls;
-using smartALF.Hardware.Calculator;
+using static smartALF.Hardware.Calculator;
 using smartALF.Helpers;
 using smartALF.Properties;
 using smartALF.Revoloud;

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using smartALF.CustomUiControls;
 using smartALF.Helpers;
-using MenuEventArgs = SignalRServerClientLib.MenuEventArgs;
 namespace smartALF.CustomUserControl.SettingsPages
 {
     public partial class ServerSettings : System.Windows.Controls.Page
