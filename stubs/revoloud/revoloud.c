@@ -13,11 +13,13 @@
  *   ids_size / resp_size are int[2] {rows, columns}, N = rows*columns, equal for both
  *   (N = 0 at the start; the data pointers may then be NULL). Answers are 0..50 in steps of 5
  *   (0 nothing heard ... 50 extremely loud).
- * - a cell is finished after ANSWERS_PER_CELL answers.
+ * - a cell is finished after ANSWERS_PER_CELL (3) answers; progress = answers counted towards
+ *   the selected cells / (3 x selected cells), 0..1; when all are finished: id -1, progress 1.
  * - colorCodes, finishedFlag, sensitivityScores: int[12] each, sized by the caller.
  *   Colour 0 no data, 1 much softer, 2 slightly softer, 3 normal, 4 slightly louder,
- *   5 much louder, 6 extremely loud (also after any answer of 50). Sensitivity score = rounded mean answer minus the normal
- *   answer of the level (35 loud, 25 medium, 15 quiet); 0 for cells without data.
+ *   5 much louder, 6 extremely loud (also after any answer of 50). Sensitivity score =
+ *   rounded mean answer minus the normal answer of the level (35 loud, 25 medium, 15 quiet);
+ *   0 for cells without data. Cells of unselected bands stay 0.
  * - result codes: see below. On a failure the out values are still written (next id -1,
  *   progress 0, cells 0).
  */
