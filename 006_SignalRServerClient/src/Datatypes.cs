@@ -342,7 +342,10 @@ namespace SignalRServerClient
                         if (nr == 1) vectors.US_RechtsNR.Add(point);
                         else vectors.US_Rechts.Add(point);
                         break;
-                    // Für FF_Rechts wird die Zeile nicht abgefragt, daher rutscht sie in default
+                    case "FF_Rechts":
+                        if (nr == 1) vectors.FF_RechtsNR.Add(point);
+                        else vectors.FF_Rechts.Add(point);
+                        break;
                     case "TI_Rechts":
                         if (nr == 1) vectors.EarNoise_RechtsNR.Add(point);
                         else vectors.EarNoise_Rechts.Add(point);

@@ -708,6 +708,7 @@ namespace SignalRServerClient
                     throw new Exception("Upload fehlgeschlagen: " + error);
                 }
                 string result = await response.Content.ReadAsStringAsync();
+                _logoUploaded = true;
             }
         }
 
@@ -1526,7 +1527,7 @@ namespace SignalRServerClient
                 if (_logoFilePath != "")
                 {
                     string extension = "";
-                    if (Path.GetExtension(_logoFilePath) == ".bmp")
+                    if (Path.GetExtension(_logoFilePath).ToLower() == ".bmp")
                     {
                         extension = "logo.png";
                     }
