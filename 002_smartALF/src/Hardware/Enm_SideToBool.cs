@@ -2,7 +2,7 @@ namespace smartALF.Hardware
 {
     public static class Enm_SideToBool
     {
-        public static bool? ConvertEnm_SideToBool(Enm_Side? side)
+        public static bool? ConvertEnm_SideToBool(this Enm_Side? side)
         {
             // A null side passes through as null, so "no side chosen" stays distinct from both
             // ears.

@@ -421,5 +421,18 @@ namespace smartALF.Helpers {
             "Der Dauerzugangscode für die Kundenansicht ist abgelaufen und wurde aktualisiert.\nBitte verbinden Sie sich einmalig erneut mit Ihrem Endgerät.",
             "Il codice di accesso permanente per la vista cliente è scaduto ed è stato aggiornato.\nÈ necessario riconnettersi una volta con il dispositivo.",
             "Le code d’accès permanent pour la vue client a expiré et a été mis à jour.\nVeuillez vous reconnecter une fois avec votre appareil.");
+        // Texts that only the copy in ALFPageLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt startButton = new LanguageTxt("comenzar", "Start", "Starten", "Inizio", "Démarrer");
+        public static readonly LanguageTxt update = new LanguageTxt("instalar actualización", "Install update", "Update installieren", "Installare l'aggiornamento", "Installer la mise à jour");
+        public static readonly LanguageTxt yes = new LanguageTxt("si", "Yes", "Ja", "Sì", "Oui");
+        public static readonly LanguageTxt no = new LanguageTxt("no", "No", "Nein", "No", "Non");
+        public static readonly LanguageTxt signalRStep4Label = new LanguageTxt("comparación de frecuencias", "Frequency Comparison", "Frequenzvergleich", "Confronto delle frequenze", "Comparaison des fréquences");
+        public static readonly LanguageTxt signalRStep5Label = new LanguageTxt("equilibrio izquierda-derecha", "Left-Right Balance", "Seitenabgleich", "Bilanciamento Sinistra-Destra", "Équilibre Gauche-Droite");
+        public static readonly LanguageTxt cancel = new LanguageTxt("cancelar", "Cancel", "Abbrechen", "Annulla", "Annuler");
+        public static readonly LanguageTxt hearingAidFilterLabel = new LanguageTxt("filtro para audifonos", "Hearing aid filter", "Hörgerätefilter", "Filtro per apparecchi acustici", "Filtres pour appareils auditifs");
+        public static readonly LanguageTxt hearingAidFilterToolTip = new LanguageTxt("filtro para el nombre del audífono (vacío = mostrar todos los audífonos)", "Filter for hearing aid name (empty = show all hearing aids)", "Filter für Hörgerätname (leer = alle Hörgeräte anzeigen)", "Filtro per nome dell'apparecchio acustico (vuoto = mostra tutti gli apparecchi acustici)", "Filtre pour nom d'aide auditive (vide = afficher toutes les aides auditives)");
+        public static readonly LanguageTxt ManufacturerCalibration = new LanguageTxt("calibración", "Calibration", "Kalibrierung", "Calibrazione", "Étalonnage");
+        public static readonly LanguageTxt DoNotShowAgainCheckBox = new LanguageTxt("no mostrar de nuevo", "Do not show again", "Nicht mehr anzeigen", "Non mostrare più", "Ne plus afficher");
+        public static readonly LanguageTxt connectedDevices = new LanguageTxt("dispositivos conectados: ", "Connected devices: ", "Verbundene Geräte: ", "Dispositivi collegati: ", "Appareils connectés: ");
     }
 }

@@ -117,5 +117,9 @@ namespace smartALF.Helpers {
             "Lautstärke",
             "Volume",
             "Volume");
+        // Texts that only the copy in ALFSteps/AlfStepFourLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt OptionExpertMode = new LanguageTxt("modo ampliado", "Expanded mode", "Erweiterter Modus", "Modalità estesa", "Mode étendu");
+        public static readonly LanguageTxt liveView = new LanguageTxt("vista del cliente", "Customer View", "Kundenansicht", "Vista cliente", "Vue client");
+        public static readonly LanguageTxt OptionFrequenciesTime = new LanguageTxt("duración de la señal", "Signal duration", "Signaldauer", "Durata del segnale", "Durée du signal");
     }
 }

@@ -43,5 +43,7 @@ namespace smartALF.Helpers {
             "Soundwiedergabe",
             "Riproduzione del suono",
             "Lecture du son");
+        // Texts that only the copy in ALFSteps/AlfStepSixLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt checkPleasantlyLoud = new LanguageTxt("El cliente califica el volumen como \"agradablemente medio\".", "Customer rates the volume as \"pleasantly loud\".", "Kunde bewertet die Lautstärke als \"angenehm laut\".", "Il cliente giudica il volume \"piacevolmente forte\".", "Le client estime que le volume est \"agréablement fort\".");
     }
 }

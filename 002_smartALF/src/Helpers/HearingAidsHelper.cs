@@ -462,10 +462,10 @@ namespace smartALF.Helpers
                     // Runs on every exit path, including the fatal one and the early returns. The
                     // update check uses Release data, so it needs this to have run first.
                     TimeExecutionHelper.ExecuteOnce_InSeconds(
-                        action: AppUpdater.TestForNewVersion,
+                        del: AppUpdater.TestForNewVersion,
                         parameters: new object[] { },
-                        repTimeSpan: TimeSpan.FromSeconds(3),
-                        callerIdentifier: 238488993
+                        waittime: TimeSpan.FromSeconds(3),
+                        cancelCallsWithSameCancelToken: 238488993
                         );
                     }
 

@@ -16,6 +16,15 @@ namespace smartALF.Helpers
         public static readonly LanguageTxt optionControl = new LanguageTxt("control", "Control", "Kontrolle", "Controllo", "Contrôle");
         public static readonly LanguageTxt testingAnchor = new LanguageTxt("ancla", "Anchor", "Anker", "Ancora", "Ancre");
         public static readonly LanguageTxt JumpTo = new LanguageTxt("saltar a", "Jump to", "Springe zu", "Vai a", "Aller à");
+        // Texts that only the copy in ALFSteps/AlfMainStepLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt pageTitle = new LanguageTxt("audífono", "Hearing Aid", "Hörgerät", "Apparecchi acustici", "Appareil auditif");
+        public static readonly LanguageTxt restartButton = new LanguageTxt("reiniciar", "Restart", "Erneut starten", "Ricominciare", "Redémarrer");
+        public static readonly LanguageTxt startButton = new LanguageTxt("comenzar", "Start", "Starten", "Inizio", "Démarrer");
+        public static readonly LanguageTxt reportButton = new LanguageTxt("ver informe", "See report", "Report anzeigen", "Mostra il rapporto", "Afficher le rapport");
+        public static readonly LanguageTxt testingTheFollowing = new LanguageTxt("se prueba lo siguiente", "Testing the following", "Folgendes wird getestet", "Viene testato quanto segue", "Les éléments suivants sont testés");
+        public static readonly LanguageTxt selectButton = new LanguageTxt("seleccionar fabricante", "Select manufacturer", "Hersteller auswählen", "Selezionare il produttore", "Choisir un fabricant");
+        public static readonly LanguageTxt playbackDuration = new LanguageTxt("tiempo reproducción", "playback", "Abspieldauer", "Tempo di riproduzione", "Durée de lecture");
+        public static readonly LanguageTxt seconds = new LanguageTxt("seg", "sec", "Sek", "Sec", "Sec");
     }
 
     public static class AlfStepOneLanguage
@@ -45,5 +54,7 @@ namespace smartALF.Helpers
         /// language.
         /// </summary>
         public static readonly LanguageTxt playbackTooltip    = new LanguageTxt("reproducción de sonido (volumen {0} dB) -> el volumen puede modificarse en la configuración general de sonido.", "Sound playback (volume {0} dB) -> the volume can be changed in the general settings.", "Soundwiedergabe (Lautstärke {0} dB) -> die Lautstärke kann in den allgemeinen Einstellungen geändert werden.", "Riproduzione del suono (volume {0} dB) -> il volume può essere modificato nelle impostazioni generali.", "Lecture du son (volume {0} dB) -> le volume peut être modifié dans les paramètres généraux.");
+        // Texts that only the copy in ALFSteps/AlfStepTwoLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt checkPleasantlyLoud = new LanguageTxt("El cliente califica el volumen como \"intensidad media y agradable\".", "Customer rates the volume as \"pleasantly loud\".", "Kunde bewertet die Lautstärke als \"angenehm laut\".", "Il cliente giudica il volume \"piacevolmente forte\".", "Le client estime que le volume est \"agréablement fort\".");
     }
 }

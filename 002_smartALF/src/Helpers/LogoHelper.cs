@@ -87,7 +87,7 @@ namespace smartALF.Helpers
                 try
                 {
                     Init();
-                    return Settings.Default.LogoWidth;
+                    return Properties.Settings.Default.LogoWidth;
                 }
                 catch (Exception ex)
                 {
@@ -103,7 +103,7 @@ namespace smartALF.Helpers
                 try
                 {
                     Init();
-                    return Settings.Default.LogoHeight;
+                    return Properties.Settings.Default.LogoHeight;
                 }
                 catch (Exception ex)
                 {
@@ -153,13 +153,13 @@ namespace smartALF.Helpers
                 // fails here, after it has already been copied.
                 using (var img = new Bitmap(newPath))
                 {
-                    Settings.Default.LogoFileName = newPath;
-                    Settings.Default.LogoWidth = img.Width;
-                    Settings.Default.LogoHeight = img.Height;
+                    Properties.Settings.Default.LogoFileName = newPath;
+                    Properties.Settings.Default.LogoWidth = img.Width;
+                    Properties.Settings.Default.LogoHeight = img.Height;
                 }
 
                 // Settings are written only after the path, width and height are all set.
-                Settings.Default.Save();
+                Properties.Settings.Default.Save();
             }
             catch (Exception ex)
             {
@@ -199,7 +199,7 @@ namespace smartALF.Helpers
             try
             {
                 // falls der Pfad im Settings nicht mehr richtig ist oder die Datei nicht mehr existiert, wird die Datei aus dem img-Ordner des Exe-Files kopiert
-                if (!File.Exists(Settings.Default.LogoFileName))
+                if (!File.Exists(Properties.Settings.Default.LogoFileName))
                 {
                     if (!Directory.Exists(_folder))
                     {
@@ -218,15 +218,15 @@ namespace smartALF.Helpers
 
                     using (var img = new Bitmap(destinationPath))
                     {
-                        Settings.Default.LogoFileName = destinationPath;
-                        Settings.Default.LogoWidth = img.Width;
-                        Settings.Default.LogoHeight = img.Height;
+                        Properties.Settings.Default.LogoFileName = destinationPath;
+                        Properties.Settings.Default.LogoWidth = img.Width;
+                        Properties.Settings.Default.LogoHeight = img.Height;
                     }
 
-                    Settings.Default.Save();
+                    Properties.Settings.Default.Save();
                 }
 
-                return Settings.Default.LogoFileName;
+                return Properties.Settings.Default.LogoFileName;
             }
             catch (Exception ex)
             {

@@ -24,5 +24,9 @@ namespace smartALF.Helpers
         public static readonly LanguageTxt dataSelection = new LanguageTxt("Se imprimirán los siguientes datos:", "The following data will be printed:", "Folgende Daten werden gedruckt:", "Verranno stampati i seguenti dati:", "Les données suivantes seront imprimées :");
 
         public static readonly LanguageTxt showReportInCustomerView = new LanguageTxt("Mostrar también el informe en la vista del cliente", "Also display the report in the customer view", "Bericht zusätzlich in der Kundenansicht anzeigen", "Mostrare anche il rapporto nella vista cliente", "Afficher également le rapport dans la vue client");
+        // Texts that only the copy in CustomUserControl/ReportPatientDialogLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt patientData = new LanguageTxt("datos del paciente", "Patient Data", "Patientendaten", "Dati del paziente", "Données des patients");
+        public static readonly LanguageTxt patientName = new LanguageTxt("nombre del patiente", "Patient Name", "Patienten-Name", "Nome del paziente", "Nom du patient");
+        public static readonly LanguageTxt save = new LanguageTxt("grabar", "Save", "Speichern", "Risparmiare", "Enregistrer");
     }
 }

@@ -94,6 +94,10 @@ namespace smartALF.Helpers
             "Achtung: Diese URL läuft niemals automatisch ab und bleibt gültig, bis sie manuell über „Neu generieren“ ungültig gemacht wird.\n\nSicherheitsrisiko: Bei Weitergabe erhält jede Person mit Zugriff auf den Link dauerhaft Zugang. Ein Ablaufdatum als Schutz vor einer unbeabsichtigten Weitergabe gibt es nicht.\n\nMöchten Sie wirklich einen unbegrenzt gültigen Zugang erstellen?",
             "Attenzione: Questo URL non scade mai automaticamente e rimane valido finché non viene invalidato manualmente tramite «Rigenera».\n\nRischio per la sicurezza: Se condivide il link, chiunque vi abbia accesso avrà accesso permanente. Non esiste una data di scadenza che protegga da una condivisione accidentale.\n\nÈ sicuro di voler creare un accesso con validità illimitata?",
             "Attention : Cette URL n’expire jamais automatiquement et reste valide jusqu’à ce qu’elle soit invalidée manuellement via « Régénérer ».\n\nRisque de sécurité : Si vous partagez le lien, toute personne y ayant accès disposera d’un accès permanent. Il n’y a pas de date d’expiration pour protéger contre un partage accidentel.\n\nVoulez-vous vraiment créer un accès à validité illimitée ?");
+        // Texts that only the copy in CustomUserControl/SettingsPages/ServerSettingLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt oneDay = new LanguageTxt("1 día", "1 day", "1 Tag", "1 giorno", "1 jour");
+        public static readonly LanguageTxt oneWeek = new LanguageTxt("1 semana", "1 week", "1 Woche", "1 settimana", "1 semaine");
+        public static readonly LanguageTxt oneMonth = new LanguageTxt("1 mes", "1 month", "1 Monat", "1 mese", "1 mois");
     }
 
     /// <summary>
@@ -203,6 +207,9 @@ namespace smartALF.Helpers
             "Es gibt noch nicht gespeicherte Änderungen an den Einstellungen.\nMöchten Sie die Änderungen speichern?",
             "Ci sono modifiche alle impostazioni che non sono ancora state salvate.\nDesidera salvare le modifiche?",
             "Certaines modifications des paramètres n’ont pas encore été enregistrées.\nSouhaitez-vous enregistrer les modifications ?");
+        // Texts that only the copy in CustomUserControl/SettingsWindowLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt language = new LanguageTxt("Idioma", "Language", "Sprache", "Lingua", "Langue");
+        public static readonly LanguageTxt setAnchorTitle = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "Ankerfrequenzen ändern", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
     }
 
     /// <summary>
@@ -336,6 +343,9 @@ namespace smartALF.Helpers
             "Gastzugang",
             "Accesso temporaneo",
             "Accès temporaire");
+        // Texts that only the copy in CustomUserControl/QRCodeWindowLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt sameNetworkText = new LanguageTxt("El dispositivo debe estar en la misma red que el dispositivo en el que se ejecuta smartALF.", "The device must be on the same network as the device running smartALF.", "Das Endgerät muss sich im gleichen Netzwerk befinden wie das Gerät, auf dem smartALF läuft.", "Il dispositivo deve trovarsi sulla stessa rete del dispositivo su cui è in esecuzione smartALF.", "L’appareil doit être sur le même réseau que l’appareil exécutant smartALF.");
+        public static readonly LanguageTxt sameNetworkNotice = new LanguageTxt("Aviso:", "Notice:", "Hinweis:", "Avviso:", "Remarque:");
     }
 
     /// <summary>
@@ -378,6 +388,8 @@ namespace smartALF.Helpers
             "Keine Hardware verbunden",
             "Nessun hardware collegato",
             "Aucun matériel connecté");
+        // Texts that only the copy in InfoWindowLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt info = new LanguageTxt("información", "info", "Info", "informazioni", "infos");
     }
 
     /// <summary>
@@ -433,6 +445,11 @@ namespace smartALF.Helpers
             "Nicht speichern",
             "Non salvare",
             "Ne pas enregistrer");
+        // Texts that only the copy in CustomUiControls/MessageBoxLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt Cancel = new LanguageTxt("cancelar", "Cancel", "Abbrechen", "Annulla", "Annuler");
+        public static readonly LanguageTxt Yes = new LanguageTxt("sí", "Yes", "Ja", "Sì", "Oui");
+        public static readonly LanguageTxt No = new LanguageTxt("no", "No", "Nein", "No", "No");
+        public static readonly LanguageTxt DoNotShowAgain = new LanguageTxt("no mostrar de nuevo", "Do not show again.", "Nicht mehr anzeigen.", "Non mostrare più.", "Ne plus montrer.");
     }    
 
     /// <summary>
@@ -446,6 +463,10 @@ namespace smartALF.Helpers
             "Erinnerung in:",
             "Promemoria tra:",
             "Rappel dans :");
+        // Texts that only the copy in CustomUiControls/MessageBoxLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt oneDay = new LanguageTxt("un día", "one day", "einem Tag", "un giorno", "un jour");
+        public static readonly LanguageTxt oneWeek = new LanguageTxt("una semana", "one week", "einer Woche", "una settimana", "une semaine");
+        public static readonly LanguageTxt oneMonth = new LanguageTxt("un mes", "one month", "einem Monat", "un mese", "un mois");
     }
 
     /// <summary>
@@ -722,6 +743,22 @@ namespace smartALF.Helpers
             "Anfrage zu revoloud-Lizenz",
             "Richiesta di licenza revoloud",
             "Demande de licence revoloud");
+        // Texts that only the copy in CustomUserControl/CustomMenuLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt save = new LanguageTxt("guardar", "Save", "Speichern", "Salva", "enregistrer");
+        public static readonly LanguageTxt language = new LanguageTxt("idioma", "Language", "Sprache", "Lingua", "Langue");
+        public static readonly LanguageTxt logo = new LanguageTxt("logo de la empresa", "Company logo", "Firmenlogo auswählen", "Selezionare il logo aziendale", "Sélectionner le logo de l'entreprise");
+        public static readonly LanguageTxt resetLogo = new LanguageTxt("Restablecer logo de la empresa", "Reset company logo", "Firmenlogo zurücksetzen", "Ripristino del logo aziendale", "Réinitialiser le logo de l'entreprise");
+        public static readonly LanguageTxt anchor = new LanguageTxt("Cambiar anclas", "Change anchors", "Ankerfrequenzen ändern", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
+        public static readonly LanguageTxt reportSettings = new LanguageTxt("configuración de Informe", "Report settings", "Berichtseinstellungen", "Impostazioni del rapporto", "Paramètres de rapport");
+        public static readonly LanguageTxt generalSettings = new LanguageTxt("configuración general", "General settings", "Allgemeine Einstellungen", "Impostazioni generali", "Paramètres généraux");
+        public static readonly LanguageTxt saveAndRestart = new LanguageTxt("guardar y reiniciar", "Save & Restart", "Speichern & Neustarten", "Salva e riavvia", "Enregistrer et redémarrer");
+        public static readonly LanguageTxt info = new LanguageTxt("Información", "Info", "Info", "Informazioni", "Infos");
+        public static readonly LanguageTxt setAnchorMsgText = new LanguageTxt("La medición actual contiene datos dependientes de las frecuencias de anclaje." + System.Environment.NewLine + "Si se cambian, hay que terminar la medición actual y empezar una nueva." + System.Environment.NewLine + "¿Desea guardar la medición antigua en un informe y cambiar las frecuencias de anclaje (\"sí\")," + System.Environment.NewLine + "desea abortar la medición antigua sin guardar y cambiar las frecuencias de anclaje (\"no\")," + System.Environment.NewLine + "o desea mantener las frecuencias de anclaje actuales y continuar con la medición en curso (\"abortar\") ?", "The current measurement contains data dependent on the anchor frequencies." + System.Environment.NewLine + "If they are changed, the current measurement must be finished and a new one begun." + System.Environment.NewLine + "Do you want to save old measurement in a report and change anchor frequencies (\"Yes\")," + System.Environment.NewLine + "do you want to abort old measurement without saving and change anchor frequencies (\"No\"),"+ System.Environment.NewLine + "or do you want to keep the current anchor frequencies and proceed with the current measurement (\"Abort\") ?", "Die aktuelle Messung enthält Daten in Abhängigkeit von den Ankerfrequenzen." + System.Environment.NewLine + "Wenn sie geändert werden, muss die aktuelle Messung beendet und eine neue begonnen werden." + System.Environment.NewLine + "Möchten Sie alte Messungen in einem Bericht speichern und Ankerfrequenzen ändern (\"Ja\")," + System.Environment.NewLine + "wollen Sie die alte Messung ohne Speicherung abbrechen und die Ankerfrequenzen ändern (\"No\")," + System.Environment.NewLine + "oder wollen Sie die aktuellen Ankerfrequenzen beibehalten und mit der aktuellen Messung fortfahren (\"Abbrechen\")?", "La misura corrente contiene dati che dipendono dalle frequenze di ancoraggio." + System.Environment.NewLine + "Se queste vengono modificate, è necessario terminare la misura corrente e avviarne una nuova." + System.Environment.NewLine + "Si desidera salvare le vecchie misure in un report e cambiare le frequenze di ancoraggio (\"Sì\")," + System.Environment.NewLine + "Si desidera annullare la vecchia misurazione senza salvare e cambiare le frequenze di ancoraggio (\"No\")," + System.Environment.NewLine + "o si desidera mantenere le frequenze di ancoraggio attuali e continuare con la misurazione corrente (\"Annulla\")?", "La mesure actuelle contient des données en fonction des fréquences d'ancrage." + System.Environment.NewLine + "Si elles sont modifiées, il faut arrêter la mesure actuelle et en commencer une nouvelle." + System.Environment.NewLine + "Souhaitez-vous enregistrer d'anciennes mesures dans un rapport et modifier les fréquences d'ancrage (\"Ja\")," + System.Environment.NewLine + "Souhaitez-vous annuler l'ancienne mesure sans l'enregistrer et modifier les fréquences d'ancrage (\"No\")," + System.Environment.NewLine + "ou souhaitez-vous conserver les fréquences d'ancrage actuelles et continuer la mesure en cours (\"Annuler\") ?");
+        public static readonly LanguageTxt setAnchorMsgWithoutDataText = new LanguageTxt("Si necesita cambiar las frecuencias de anclaje, debe detener la medición actual e iniciar una nueva." + System.Environment.NewLine + "¿Desea detener la medición y cambiar las frecuencias de anclaje (\"Sí\")," + System.Environment.NewLine + "o desea mantener las frecuencias de anclaje actuales y continuar con la medición actual (\"Cancelar\")?", "If you need to change the anchor frequencies, the current measurement must be stopped and a new one started." + System.Environment.NewLine + "Do you want to stop the measurement and change the anchor frequencies (\"Yes\")," + System.Environment.NewLine + "or do you want to keep the current anchor frequencies and continue with the current measurement (\"Cancel\")?", "Wenn sie die Ankerfrequenzen ändern muss die aktuelle Messung beendet und eine neue begonnen werden." + System.Environment.NewLine + "Möchten Sie die Messung beenden und die Ankerfrequenzen ändern (\"Ja\")," + System.Environment.NewLine + "oder wollen Sie die aktuellen Ankerfrequenzen beibehalten und mit der aktuellen Messung fortfahren (\"Abbrechen\")?", "Se è necessario modificare le frequenze di ancoraggio, è necessario interrompere la misurazione corrente e avviarne una nuova." + System.Environment.NewLine + "Desideri interrompere la misurazione e modificare le frequenze di ancoraggio (\"Sì\")?" + System.Environment.NewLine + "Oppure desideri mantenere le frequenze di ancoraggio correnti e continuare con la misurazione corrente (\"Annulla\")?", "Si vous devez modifier les fréquences d'ancrage, la mesure en cours doit être arrêtée et une nouvelle mesure doit être lancée." + System.Environment.NewLine + "Voulez-vous arrêter la mesure et modifier les fréquences d'ancrage (\"Oui\") ?" + System.Environment.NewLine + "Ou voulez-vous conserver les fréquences d'ancrage actuelles et poursuivre la mesure en cours (\"Annuler\") ?");
+        public static readonly LanguageTxt setAnchorMsgHasDataText = new LanguageTxt("La medición actual contiene datos dependientes de las frecuencias de anclaje." + System.Environment.NewLine + "Si se cambian, hay que terminar la medición actual y empezar una nueva." + System.Environment.NewLine + "¿Desea guardar la medición antigua en un informe y cambiar las frecuencias de anclaje (\"sí\")," + System.Environment.NewLine + "desea abortar la medición antigua sin guardar y cambiar las frecuencias de anclaje (\"no\")," + System.Environment.NewLine + "o desea mantener las frecuencias de anclaje actuales y continuar con la medición en curso (\"abortar\") ?", "The current measurement contains data dependent on the anchor frequencies." + System.Environment.NewLine + "If they are changed, the current measurement must be finished and a new one begun." + System.Environment.NewLine + "Do you want to save the old measurement in a report and change anchor frequencies (\"Yes\")," + System.Environment.NewLine + "do you want to abort old measurement without saving and change anchor frequencies (\"No\")," + System.Environment.NewLine + "or do you want to keep the current anchor frequencies and proceed with the current measurement (\"Abort\") ?", "Die aktuelle Messung enthält Daten in Abhängigkeit von den Ankerfrequenzen." + System.Environment.NewLine + "Wenn sie geändert werden, muss die aktuelle Messung beendet und eine neue begonnen werden." + System.Environment.NewLine + "Möchten Sie alte die Messungen in einem Bericht speichern und Ankerfrequenzen ändern (\"Ja\")," + System.Environment.NewLine + "wollen Sie die alte Messung ohne Speicherung abbrechen und die Ankerfrequenzen ändern (\"No\")," + System.Environment.NewLine + "oder wollen Sie die aktuellen Ankerfrequenzen beibehalten und mit der aktuellen Messung fortfahren (\"Abbrechen\")?", "La misura corrente contiene dati che dipendono dalle frequenze di ancoraggio." + System.Environment.NewLine + "Se queste vengono modificate, è necessario terminare la misura corrente e avviarne una nuova." + System.Environment.NewLine + "Si desidera salvare le vecchie misure in un report e cambiare le frequenze di ancoraggio (\"Sì\")," + System.Environment.NewLine + "Si desidera annullare la vecchia misurazione senza salvare e cambiare le frequenze di ancoraggio (\"No\")," + System.Environment.NewLine + "o si desidera mantenere le frequenze di ancoraggio attuali e continuare con la misurazione corrente (\"Annulla\")?", "La mesure actuelle contient des données en fonction des fréquences d'ancrage." + System.Environment.NewLine + "Si elles sont modifiées, il faut arrêter la mesure actuelle et en commencer une nouvelle." + System.Environment.NewLine + "Souhaitez-vous enregistrer d'anciennes mesures dans un rapport et modifier les fréquences d'ancrage (\"Ja\")," + System.Environment.NewLine + "Souhaitez-vous annuler l'ancienne mesure sans l'enregistrer et modifier les fréquences d'ancrage (\"No\")," + System.Environment.NewLine + "ou souhaitez-vous conserver les fréquences d'ancrage actuelles et continuer la mesure en cours (\"Annuler\") ?");
+        public static readonly LanguageTxt setAnchorTitle = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "Ankerfrequenzen Ändern", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
+        public static readonly LanguageTxt infoText = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "Version:{0}\n\nHardware: {1}\n\nKopfhörer links: {2}\nKopfhörer rechts: {3}", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
+        public static readonly LanguageTxt infoTitle = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "smartALF Info", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
     }
 
     public static class AppUpdaterLanguage

@@ -58,5 +58,10 @@ namespace smartALF.Helpers
             "Die revoloud-Lizenz konnte seit mehr als 14 Tagen nicht online überprüft werden. revoloud ist deshalb vorübergehend gesperrt.\nBitte verbinden Sie den PC mit dem Internet und starten Sie smartALF neu, um revoloud wieder zu verwenden.",
             "Da oltre 14 giorni non è stato possibile verificare online la licenza revoloud. revoloud è quindi temporaneamente bloccato.\nCollegare il PC a Internet e riavviare smartALF per utilizzare nuovamente revoloud.",
             "La licence revoloud n'a pas pu être vérifiée en ligne depuis plus de 14 jours. revoloud est donc temporairement bloqué.\nVeuillez connecter le PC à Internet et redémarrer smartALF pour utiliser à nouveau revoloud.");
+        // Texts that only the copy in SplashScreen_own/SplashScreenLanguage.cs had (that copy is kept out of the build).
+        public static readonly LanguageTxt exit = new LanguageTxt("salir", "Exit", "Beenden", "Esci", "Quitter");
+        public static readonly LanguageTxt repeat = new LanguageTxt("reintentar", "Retry", "Erneut versuchen", "Riprova", "Réessayer");
+        public static readonly LanguageTxt initializationFinishedwithoutServer = new LanguageTxt("Inicialización finalizada...\nIniciando smartALF", "Initialization finished...\nStarting smartALF", "Initialisierung beendet...\nsmartALF wird gestartet", "Inizializzazione completata...\nAvvio di smartALF", "Initialisation terminée...\nDémarrage de smartALF");
+        public static readonly LanguageTxt staringsmartALF = new LanguageTxt("Iniciando smartALF", "smartALF is starting", "smartALF wird gestartet", "Avvio di smartALF", "Démarrage de smartALF");
     }
 }

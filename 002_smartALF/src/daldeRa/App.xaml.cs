@@ -2,15 +2,12 @@ using System;
 using System.Windows;
 using System.Linq;
 
-using daldeRa.Helpers;
-using daldeRa.Revoloud;
-using daldeRa.CustomUserControl;
+using smartALF.Helpers;
+using smartALF.Revoloud;
+using smartALF.CustomUserControl;
 using System.Windows.Threading;
-using Revoloud.Mode1;
-using Revoloud.Core;
-using System.Text.Json;
 
-namespace daldeRa
+namespace smartALF
 {
     /// <summary>
     /// Holds two independent close-blocking flags as plain static fields with no locking. One is

@@ -1,7 +1,7 @@
-using daldeRa.MIBELIXSteps;
-using daldeRa.Revoloud;
+using smartALF.ALFSteps;
+using smartALF.Revoloud;
 
-namespace daldeRa
+namespace smartALF
 {
     /// <summary>
     /// Bundles the results of the test steps and the loudness test. Any part not passed to the
