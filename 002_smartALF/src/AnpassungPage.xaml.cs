@@ -12,7 +12,7 @@ using ProgressBar = System.Windows.Controls.ProgressBar;
 
 namespace smartALF
 {
-    public partial class AnpassungPage : Page
+    public partial class AnpassungPage : System.Windows.Controls.Page
     {
         private readonly string[] _sprachtestList = new string[] { "Freiburger (DIN 45621)", "Freiburger (DIN 45622)", "Freiburger (DIN 45623)" };
         private readonly string[] _wiedergabesteuerungList = new string[] { "Eingabegesteuert", "Festen Pausen" };

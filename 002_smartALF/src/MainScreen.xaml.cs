@@ -5,6 +5,7 @@ using smartALF.CustomUserControl;
 using smartALF.Helpers;
 using smartALF.Model;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 using smartALF.Revoloud;
 using smartALF.SplashScreen_own;
 using System;

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using smartALF.Properties;
+using Settings = smartALF.Helpers.Settings;
 using static smartALF.Hardware.Calculator;
 
 namespace smartALF.ALFSteps
@@ -80,7 +81,7 @@ namespace smartALF.ALFSteps
                 // of 0 or less gives a negative index.
                 FillBlueDropDownMenu(FrequenciesTimeBox, new string[] { "1x", "2x", "3x", "4x", "5x" }, Properties.Settings.Default.FrequencyRepeats - 1);
 
-                if (!Settings.Default.ExpertMode)
+                if (!Properties.Settings.Default.ExpertMode)
                 {
                     FrequenciesTimeBox.Visibility = Visibility.Hidden;
                     LabelDuration.Visibility = Visibility.Hidden;
@@ -371,7 +372,7 @@ namespace smartALF.ALFSteps
                     // With hardware in use, a frequency the calibration can't support at this
                     // level gets no element and no column. Each row can therefore hold fewer
                     // columns than there are frequencies, and column indexes stay contiguous.
-                    if (!Calculator.IsSupported(ku, frequency))
+                    if (!Hardware.Calculator.IsSupported(ku, frequency))
                     {
                         continue;
                     }

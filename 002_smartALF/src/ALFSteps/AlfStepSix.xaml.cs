@@ -16,6 +16,7 @@ using smartALF.Helpers;
 using smartALF.Hardware;
 using static smartALF.Hardware.FTDIHelper;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 using Timer = System.Timers.Timer;
 using Path = System.IO.Path;
 

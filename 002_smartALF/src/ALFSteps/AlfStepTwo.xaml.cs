@@ -14,6 +14,7 @@ using smartALF.Hardware;
 using static smartALF.Hardware.FTDIHelper;
 using smartALF.Helpers;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 using MessageBox = System.Windows.MessageBox;
 
 using Timer = System.Timers.Timer;

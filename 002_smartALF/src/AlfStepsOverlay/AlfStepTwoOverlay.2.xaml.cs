@@ -4,6 +4,7 @@ using smartALF.Helpers;
 using smartALF.Hardware;
 using smartALF.Model;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 using System;
 using System.CodeDom.Compiler;
 using System.Linq;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using smartALF.CustomUiControls;
 using smartALF.Model;
+using Page = smartALF.Model.Page;
 
 namespace smartALF.CustomUserControl;
 

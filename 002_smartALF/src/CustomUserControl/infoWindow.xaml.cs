@@ -1,6 +1,7 @@
 using smartALF.CustomUiControls;
 using smartALF.Helpers;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 using System.Reflection;
 using System.Windows;
 

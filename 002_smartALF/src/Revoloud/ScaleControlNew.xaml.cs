@@ -8,6 +8,7 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using smartALF.Helpers;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 
 namespace smartALF.Revoloud
 {

@@ -9,6 +9,7 @@ using smartALF.CustomUiControls;
 using static smartALF.Hardware.Calculator;
 using smartALF.Helpers;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 using smartALF.Revoloud;
 
 

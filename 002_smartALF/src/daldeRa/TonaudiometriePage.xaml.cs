@@ -3,24 +3,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
-using daldeRa.pages.settings;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using Microsoft.Win32;
-using daldeRa.Helpers;
-using HelperLibrary_SIS_USBControl;
 using System.Linq;
-using CalvaNorFacadeBase.SourceDataModel;
 using NAudio.CoreAudioApi;
-using Revoloud.Core;
-using Revoloud.Mode1;
-using daldeRa.Revoloud;
-using daldeRa.MIBELIXSteps.Step5_Tonaudiometry;
-using daldeRa.CustomUserControl;
-using daldeRa.AppGlobal.json;
-using daldeRa.Global.json;
 
-namespace daldeRa
+namespace smartALF
 {
     /// <summary>
     /// Interaction logic for TonaudiometriePage.xaml

@@ -1,5 +1,6 @@
 using smartALF.Helpers;
 using smartALF.Properties;
+using Settings = smartALF.Properties.Settings;
 
 namespace smartALF.CustomUserControl.ALFCustomControls
 {
