@@ -1291,7 +1291,7 @@ namespace smartALF.Hardware
                     if (calData.StructVer == MY_CALIBRATION_DATA_VERSION)
                     {
                         Cal_Data_t calDataSetForRevoloud = calData.Cal.Where(cal => cal.Frequency == DUMMY_FREQUENCY__REVOLOUD).FirstOrDefault();
-                        if (calDataSetForAllFrequencyNoise.IsDefault)
+                        if (calDataSetForRevoloud.IsDefault)
                         {
                             throw new Exception($"The calibration data received from hardware are incomplete." + Environment.NewLine + $"The values for revoloud (at dummy frequency {DUMMY_FREQUENCY__REVOLOUD} Hz) are missing.");
                         }
@@ -1300,15 +1300,12 @@ namespace smartALF.Hardware
                     {
                         ALFLogger.Log("Old Version of Calibration file, Making copy of WhiteNoise Calibration to Revoloud Calibration");
                         CalibratorPublic._hasRevoloudCalibrated = false;
-                        int index = Array.FindIndex(calData.Cal, x => x.Frequency == DUMMY_FREQUENCY__ALL_FREQUENCY_NOISE);
-                        calData.Cal[index + 1] = calDataSetForAllFrequencyNoise;
-                        calData.Cal[index + 1].Frequency = DUMMY_FREQUENCY__REVOLOUD;
+                        // The copy goes into the first empty slot.
+                        int tempIndex = Array.FindIndex(calData.Cal, x => x.IsDefault);
+                        calData.Cal[tempIndex] = calDataSetForAllFrequencyNoise;
+                        calData.Cal[tempIndex].Frequency = DUMMY_FREQUENCY__REVOLOUD;
 
-                        int tempIndex = Array.FindIndex(calData.Cal, x => x.Frequency == DUMMY_FREQUENCY__ALL_FREQUENCY_NOISE);
-                        calData.Cal[tempIndex + 1] = calDataSetForAllFrequencyNoise;
-                        calData.Cal[tempIndex + 1].Frequency = DUMMY_FREQUENCY__REVOLOUD;
-
-                        ALFLogger.Log($"Inserted Revoloud at index {tempIndex + 1}");
+                        ALFLogger.Log($"Inserted Revoloud at index {tempIndex}");
                         foreach (Cal_Data_t cal in calData.Cal.Where(x => x.Frequency == DUMMY_FREQUENCY__ALL_FREQUENCY_NOISE || x.Frequency == DUMMY_FREQUENCY__REVOLOUD))
                         {
                             ALFLogger.Log($"Freq={cal.Frequency}");
@@ -2205,8 +2202,8 @@ namespace smartALF.Hardware
 
 
 
-                double[] raw = new double[RawLengthMs + SafetyLength];
-                double[] dSampel = new double[RawLengthMs + SafetyLength];
+                double[] raw = new double[RawLengthMs + SafetyLength + 1];
+                double[] dSampel = new double[RawLengthMs + SafetyLength + 1];
 
                 short[] sSampel;
 
@@ -2234,14 +2231,14 @@ namespace smartALF.Hardware
                         FilterHelper.GetCoefficients(Frequence, out dec_0, out dec_1, out dec_2, out dec_3, out dec_4, out dec_5, out dec_6, out dec_7, out dec_8, out dec_9, out dec_10, out dec_11, out dec_12, out dec_13);
 
                         raw.Initialize();
-                        Array.Copy(GetRandoms(RawLengthMs + SafetyLength), raw, RawLengthMs + SafetyLength);
+                        Array.Copy(GetRandoms(RawLengthMs + SafetyLength + 1), raw, RawLengthMs + SafetyLength + 1);
                     }
                     catch (Exception ex)
                     {
                         throw new Exception($"Error while preparing filter calculation: ", ex);
                     }
 
-                    for (int indexY = 6; indexY < RawLengthMs + SafetyLength; indexY++)
+                    for (int indexY = 6; indexY <= RawLengthMs + SafetyLength; indexY++)
                     {
                         try
                         {
@@ -2264,7 +2261,7 @@ namespace smartALF.Hardware
                         }
                     }
 
-                    for (int indexY = 0; indexY < RawLengthMs; indexY++)
+                    for (int indexY = 0; indexY <= RawLengthMs; indexY++)
                     {
                         raw[indexY] = dSampel[indexY + SafetyLength];
                     }
@@ -2278,7 +2275,7 @@ namespace smartALF.Hardware
                         double dX;
                         double dHz = Frequence.ToDouble();
                         double d2PIHz = 2 * System.Math.PI * dHz;
-                        for (indexX = 0; indexX <= RawLength + SafetyLength; indexX++)
+                        for (indexX = 0; indexX <= RawLengthMs + SafetyLength; indexX++)
                         {
                             dX = indexX / SampelRateDouble;
                             raw[indexX] = 32767 * System.Math.Sin(d2PIHz * dX);
@@ -2294,7 +2291,7 @@ namespace smartALF.Hardware
                 {
                     double dMax = 0;
                     double dfactor = 0;
-                    for (int indexX = 0; indexX < RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
                     {
                         if (System.Math.Abs(raw[indexX]) > dMax)
                         {
@@ -2303,7 +2300,7 @@ namespace smartALF.Hardware
                     }
 
                     dfactor = 32767 / dMax;
-                    for (int indexX = 0; indexX < RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
                     {
                         raw[indexX] = raw[indexX] * dfactor;
                     }
@@ -2431,7 +2428,7 @@ namespace smartALF.Hardware
                     }
 
                     dfactor = 32767 / dMax;
-                    for (int indexX = 0; indexX < RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
                     {
                         raw[indexX] = raw[indexX] * dfactor;
                         
@@ -2572,8 +2569,8 @@ namespace smartALF.Hardware
 
 
 
-                double[] raw = new double[RawLengthMs + SafetyLength];
-                double[] dSampel = new double[RawLengthMs + SafetyLength];
+                double[] raw = new double[RawLengthMs + SafetyLength + 1];
+                double[] dSampel = new double[RawLengthMs + SafetyLength + 1];
 
                 short[] sSampel;
 
@@ -2603,7 +2600,7 @@ namespace smartALF.Hardware
                         FilterHelper.GetCoefficients(Frequence, out dec_0, out dec_1, out dec_2, out dec_3, out dec_4, out dec_5, out dec_6, out dec_7, out dec_8, out dec_9, out dec_10, out dec_11, out dec_12, out dec_13);
 
                         raw.Initialize();
-                        Array.Copy(GetRandoms(RawLengthMs + SafetyLength), raw, RawLengthMs + SafetyLength);
+                        Array.Copy(GetRandoms(RawLengthMs + SafetyLength + 1), raw, RawLengthMs + SafetyLength + 1);
                     }
                     catch (Exception ex)
                     {
@@ -2612,7 +2609,7 @@ namespace smartALF.Hardware
 
                     // Starts at 6 because every sample uses the six previous inputs and outputs.
                     // The first six outputs stay 0.
-                    for (int indexY = 6; indexY < RawLengthMs + SafetyLength; indexY++)
+                    for (int indexY = 6; indexY <= RawLengthMs + SafetyLength; indexY++)
                     {
                         try
                         {
@@ -2639,7 +2636,7 @@ namespace smartALF.Hardware
 
                     // Drops the settling part, so the tone starts with the filter already in
                     // steady state.
-                    for (int indexY = 0; indexY < RawLengthMs; indexY++)
+                    for (int indexY = 0; indexY <= RawLengthMs; indexY++)
                     {
                         raw[indexY] = dSampel[indexY + SafetyLength];
                     }
@@ -2669,7 +2666,7 @@ namespace smartALF.Hardware
                 {
                     double dMax = 0;
                     double dfactor = 0;
-                    for (int indexX = 0; indexX < RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
                     {
                         if (System.Math.Abs(raw[indexX]) > dMax)
                         {
@@ -2681,7 +2678,7 @@ namespace smartALF.Hardware
                     // same peak before the level is applied. An all-zero input would divide by
                     // zero and give NaN samples.
                     dfactor = 32767 / dMax;
-                    for (int indexX = 0; indexX < RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
                     {
                         raw[indexX] = raw[indexX] * dfactor;
                     }

@@ -550,7 +550,7 @@ namespace smartALF.Hardware
       }
       catch (Exception ex)
       {
-        if (_error != null)
+        if (_error == null)
         {
           _error = ex;
         }
@@ -785,7 +785,7 @@ namespace smartALF.Hardware
           System.Collections.Generic.List<string> connectedServices = new System.Collections.Generic.List<string>();
           try
           {
-            int count = registryKey.ReadIntValue("Count"); // the number of services registered to Windows
+            int count = registryKey.ReadIntValue("Count", "Service count for audio codec service data not read correctly from registry", 0); // the number of services registered to Windows
             // The device ID Windows lists under usbccgp is the codec's vendor and product ID
             // followed by the soundcard serial number.
             str_USB_AudioCodec = "USB\\VID_08BB&PID_29C0\\{0}".FormatWith(_serialNumber_soundcard); // that's the service name identifier used by Windows = audio codec with serial number of smartALF. (The audio codec is a device with four soundcards, as of normal hardware version it recognized this serialnumber, as of emulation chip it is just a serial number related to serial number of smartALF)
@@ -942,7 +942,7 @@ namespace smartALF.Hardware
       }
       catch (Exception ex)
       {
-        if (_error != null)
+        if (_error == null)
         {
           _error = ex;
         }
@@ -1042,6 +1042,7 @@ namespace smartALF.Hardware
             if (!char.IsDigit(str_com_number[i]))
             {
               comNumberSubstrEndIndex = i;
+              break;
             }
           }
           str_com_number = str_com_number.Substring(0, comNumberSubstrEndIndex);
