@@ -1780,7 +1780,7 @@ namespace smartALF
 
                                 string absFile = Path.Combine(tempFolder, fileName);
 
-                                LevelGainAndBuffer result = Calculator.Calculate_NarrowBandNoise(level, frequency, side);
+                                LevelGainAndBuffer result = Calculator.Calculate_NarrowBandNoise(level, frequency, side, (int)(Properties.Settings.Default.FrequencyDuration * 1000));
 
                                 using (var sw = new StreamWriter(absFile, append: false, encoding: System.Text.Encoding.UTF8))
                                 {

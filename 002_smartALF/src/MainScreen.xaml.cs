@@ -304,7 +304,7 @@ namespace smartALF
 
                         Properties.Settings.Default.ShowCalibrationWarningDate = TouchMessageBoxDoNotShowAgain.Show(
                             AlfPageLanguage.CalibrationDateExpired.GetText(),
-                            caption: AlfPageLanguage.CalibrationWarning.GetText());
+                            title: AlfPageLanguage.CalibrationWarning.GetText());
                     }
                 }
                 else
@@ -386,7 +386,7 @@ namespace smartALF
                     HasDataObserver.WaitForReporting();
 
                     var result = this.ShowMessageBoxWithResult(AlfPageLanguage.shallReportBeforeClosingQuestion.GetText(),
-                        TouchMessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                        TouchMessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Yes);
                     switch (result)
                     {
                         case TouchMessageBoxResult.No:
