@@ -725,9 +725,8 @@ namespace smartALF.Helpers
             html = html.Replace("$company_phone", Properties.Settings.Default.CompanyPhone);
             html = html.Replace("$company_email", Properties.Settings.Default.CompanyEmail);
             html = html.Replace("$company_web", Properties.Settings.Default.CompanyWeb);
-            // String.Replace swaps every occurrence. Any "$audiologist" left in the template
-            // therefore already holds the signature name when the language-text replacement below
-            // runs.
+            // The title placeholder starts with "$audiologist", so it is replaced before the name.
+            html = html.Replace("$audiologistTitle", PrinterLanguage.audiologistTitle.GetText());
             html = html.Replace("$audiologist", Properties.Settings.Default.SignatureName);
 
             // Patient Informations
@@ -759,7 +758,6 @@ namespace smartALF.Helpers
             html = html.Replace("$reminder", PrinterLanguage.reminder.GetText());
             html = html.Replace("$testCorrect", PrinterLanguage.testCorrect.GetText());
             html = html.Replace("$keepTrack", PrinterLanguage.keepTrack.GetText());
-            html = html.Replace("$audiologist", PrinterLanguage.audiologistTitle.GetText());
             html = html.Replace("$signalDuration_step5", result.Step5.SignalDuration);
             html = html.Replace("$playbackDurationTitle_step5", PrinterLanguage.playbackRepeats5.GetText());
 
@@ -1625,6 +1623,7 @@ namespace smartALF.Helpers
             html = html.Replace("$company_phone", Properties.Settings.Default.CompanyPhone);
             html = html.Replace("$company_email", Properties.Settings.Default.CompanyEmail);
             html = html.Replace("$company_web", Properties.Settings.Default.CompanyWeb);
+            html = html.Replace("$audiologistTitle", PrinterLanguage.audiologistTitle.GetText());
             html = html.Replace("$audiologist", Properties.Settings.Default.SignatureName);
 
             // Patient Informations
@@ -1650,7 +1649,6 @@ namespace smartALF.Helpers
             html = html.Replace("$reminder", PrinterLanguage.reminder.GetText());
             html = html.Replace("$testCorrect", PrinterLanguage.testCorrect.GetText());
             html = html.Replace("$keepTrack", PrinterLanguage.keepTrack.GetText());
-            html = html.Replace("$audiologist", PrinterLanguage.audiologistTitle.GetText());
 
             double logoWidth = LogoHelper.LogoWidth;
             double logoHeight = LogoHelper.LogoHeight;
@@ -1719,10 +1717,10 @@ namespace smartALF.Helpers
 
             // Color and level picture text descriptions
             html = html.Replace("$rv-loud", CommonLangauge.loud.GetText());
+            html = html.Replace("$rv-middles", RevoloudUserControlLanguage.middleFreq.GetText());
             html = html.Replace("$rv-middle", CommonLangauge.medium.GetText());
             html = html.Replace("$rv-quiet", CommonLangauge.quiet.GetText());
             html = html.Replace("$rv-lows", RevoloudUserControlLanguage.lowFreq.GetText());
-            html = html.Replace("$rv-middles", RevoloudUserControlLanguage.middleFreq.GetText());
             html = html.Replace("$rv-highs", RevoloudUserControlLanguage.highFreq.GetText());
             html = html.Replace("$rv-wideband", RevoloudUserControlLanguage.wideBand.GetText());
 
