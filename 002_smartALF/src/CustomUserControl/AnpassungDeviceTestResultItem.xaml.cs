@@ -12,8 +12,7 @@ namespace smartALF.CustomUserControl
     {
         #region MemberVariables
         /// <summary>
-        /// Resolved once per instance from application resources; if the key is missing this is
-        /// null and the buttons get the default toggle style.
+        /// Resolved once per instance from application resources (Resources/AppResources.xaml).
         /// </summary>
         private readonly Style _measurementMissingButton = Application.Current.FindResource("MessungFehltCustomButton") as Style;
         #endregion

@@ -42,7 +42,7 @@ public partial class NavigationBar : UserControl
     {
         var radioButtonsList = new List<NavigationBarRadioButton>();
         
-        // If the style key is missing, the as-cast yields null and the buttons get no style.
+        // The style comes from the application resources (Resources/AppResources.xaml).
         var navigationBarItemStyle = Application.Current.FindResource("NavigationBarItem") as Style;
         for (int i = 0; i < itemsList.Count; i++)
         {
