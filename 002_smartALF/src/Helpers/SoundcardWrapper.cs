@@ -91,8 +91,8 @@ namespace smartALF.Helpers
                 {
                     // The card starts muted, so no sound reaches the device until SetVolume(true)
                     // succeeds.
-                    Enm_SC_Result result = SoundcardFaçade_DotNet.StartInit(Enm_InitVolume.Mute);
-                    if(result != Enm_SC_Result.Success)
+                    Enm_SC_Result result = SoundcardFaçade_DotNet.StartInit(Enm_InitVolume.Minimum);
+                    if(result != Enm_SC_Result.OK)
                         throw new Exception($"Starting initialization failed with error: {result}.");
                 }
                 catch(Exception ex)
@@ -188,7 +188,7 @@ namespace smartALF.Helpers
                 Guid soundcard_id_2 = Guid.Empty;
                 // Only the first soundcard slot is evaluated; the second name and id are read and
                 // ignored.
-                SoundcardFaçade_DotNet.GetSelectedSoundcards(ref soundcard_name_1, ref soundcard_id_1, ref soundcard_name_2, ref soundcard_id_2);
+                SoundcardFaçade_DotNet.GetSelectedSoundcards(out soundcard_name_1, out soundcard_id_1, out soundcard_name_2, out soundcard_id_2);
                 if(string.IsNullOrWhiteSpace(soundcard_name_1))
                     throw new Exception("CalvaNor has returned empty soundcard name.");
                 if(soundcard_id_1 == Guid.Empty)
@@ -256,7 +256,7 @@ namespace smartALF.Helpers
 
         /// <summary>
         /// Blocks the calling thread, polling every 40 ms, until initialization leaves Unknown or
-        /// Starting. There is no timeout; the loop only ends on another status or an exception.
+        /// Initializing. There is no timeout; the loop only ends on another status or an exception.
         /// Errors go to the same user question as in StartInit.
         /// </summary>
         public static void WaitForInit()
@@ -294,7 +294,7 @@ namespace smartALF.Helpers
             try
             {
                 Enm_InitStatus status = GetInitStatusInternal();
-                while(status == Enm_InitStatus.Unknown || status == Enm_InitStatus.Starting)
+                while(status == Enm_InitStatus.Unknown || status == Enm_InitStatus.Initializing)
                 {
                     Thread.Sleep(40);
                     status = GetInitStatusInternal();
@@ -341,7 +341,7 @@ namespace smartALF.Helpers
 
             try
             {
-                SoundcardFaçade_DotNet.InitStatus(ref initStatus, ref result, ref millisecondsTotal);
+                SoundcardFaçade_DotNet.InitStatus(out initStatus, out result, out millisecondsTotal);
             }
             catch(Exception ex)
             {
@@ -349,24 +349,24 @@ namespace smartALF.Helpers
             }
 
             // A failed result is checked before the status, so it throws even while the status
-            // still reads Starting.
-            if(result != Enm_SC_Result.Success)
+            // still reads Initializing.
+            if(result != Enm_SC_Result.OK)
                 throw new Exception($"Initialization of soundcard failed with error - cannot play sound: { result }.{ STR_LOG_EX }");
 
             switch(initStatus)
             {
-                case Enm_InitStatus.Finished:
+                case Enm_InitStatus.Initialized:
                     return initStatus;
 
-                case Enm_InitStatus.Error:
+                case Enm_InitStatus.Initialization_failed:
                     throw new Exception($"Initialization of soundcard failed with unknown error - cannot play sound.{STR_LOG_EX}");
 
-                case Enm_InitStatus.StatusError:
+                case Enm_InitStatus.Unknown_error_retrieving_status:
                     throw new Exception($"Could not get soundcard initialization status (init status \"error getting status\") - cannot play sound{STR_LOG_EX}");
 
                 // Both values mean "still in progress"; WaitForInit keeps polling on them.
                 case Enm_InitStatus.Unknown:
-                case Enm_InitStatus.Starting:
+                case Enm_InitStatus.Initializing:
                     return initStatus;
 
                 default:
@@ -509,7 +509,7 @@ namespace smartALF.Helpers
                 : 0f;
 
             Enm_SC_Result result = SoundcardFaçade_DotNet.StartSettingVolume(1, targetVolume);
-            if(result != Enm_SC_Result.Success)
+            if(result != Enm_SC_Result.OK)
                 throw new Exception($"Starting setting volume failed: { result }.");
         }
 
@@ -526,18 +526,18 @@ namespace smartALF.Helpers
             Enm_VolumeSettingStatus status = default(Enm_VolumeSettingStatus);
             Enm_SC_Result result2 = default(Enm_SC_Result);
             int millisecondsTotalOfWaiting = 0;
-            SoundcardFaçade_DotNet.GetStatus_SettingVolume(1, ref status, ref result2, ref volume, ref millisecondsTotalOfWaiting);
-            if(result2 != Enm_SC_Result.Success)
+            SoundcardFaçade_DotNet.GetStatus_SettingVolume(1, out status, out result2, out volume, out millisecondsTotalOfWaiting);
+            if(result2 != Enm_SC_Result.OK)
                 throw new Exception($"Setting volume failed - error { result2 }.");
 
             switch(status)
             {
-                case Enm_VolumeSettingStatus.Setting_NextStep:
-                case Enm_VolumeSettingStatus.Setting_Started:
+                case Enm_VolumeSettingStatus.Volume_not_set:
+                case Enm_VolumeSettingStatus.Setting_volume:
                     throw new Exception($"Internal method wait for setting volume returned too early (status { status }).");
-                case Enm_VolumeSettingStatus.Finished_Error:
+                case Enm_VolumeSettingStatus.Setting_volume_failed:
                     throw new Exception($"Setting volume failed (status { status }).");
-                case Enm_VolumeSettingStatus.Finished_Success:
+                case Enm_VolumeSettingStatus.Volume_set:
                     break;
                 default:
                     throw new Exception($"Unknown error setting volume, or error retrieving status (status { status }).");
@@ -565,7 +565,7 @@ namespace smartALF.Helpers
                 _endingHasStarted = true;
 
                 Enm_SC_Result result = SoundcardFaçade_DotNet.StartFinishing();
-                if(result != Enm_SC_Result.Success)
+                if(result != Enm_SC_Result.OK)
                     throw new Exception($"Starting ending failed with error: { result }.");
             }
             catch(Exception ex)
@@ -611,26 +611,26 @@ namespace smartALF.Helpers
             
             try
             {
-                SoundcardFaçade_DotNet.FinishingStatus(ref status, ref result, ref millisecondsTotal);
+                SoundcardFaçade_DotNet.FinishingStatus(out status, out result, out millisecondsTotal);
             }
             catch(Exception ex)
             {
                 throw new Exception("Getting ending status failed with error: ", ex);
             }
 
-            if(result != Enm_SC_Result.Success)
+            if(result != Enm_SC_Result.OK)
                 throw new Exception($"Ending soundcard failed with error { result }.");
 
             switch(status)
             {
-                case Enm_FinishingStatus.Error:
+                case Enm_FinishingStatus.Finishing_failed:
                     throw new Exception("Ending failed with error.");
                 case Enm_FinishingStatus.Unknown:
                 case Enm_FinishingStatus.Finishing:
                     return status;
                 case Enm_FinishingStatus.Finished:
                     return status;
-                case Enm_FinishingStatus.StatusError:
+                case Enm_FinishingStatus.Unknown_error_retrieving_status:
                     throw new Exception("Getting ending status failed with unknown error.");
                 default:
                     throw new Exception($"Cannot determine status of ending - status { status } is invalid.");
@@ -738,7 +738,7 @@ namespace smartALF.Helpers
                 ExternalOpLock_Result result = SoundcardFaçade_DotNet.StartAudioLock();
                 if(result == null)
                     throw new Exception("SoundcardFaçade.StartAudioLock returned nothing.");
-                if(result.Result != Enm_ExternalOpLock_Result.Success)
+                if(result.Result != Enm_ExternalOpLock_Result.OK)
                     throw new Exception($"Beginning lock failed with error { result }.");
                 
                 return result.LockNumber;
@@ -759,7 +759,7 @@ namespace smartALF.Helpers
             try
             {
                 Enm_ExternalOpLock_Result result = SoundcardFaçade_DotNet.EndAudioLock(lockNumber);
-                if(result != Enm_ExternalOpLock_Result.Success)
+                if(result != Enm_ExternalOpLock_Result.OK)
                     throw new Exception($"Ending lock failed with error { result }.");
             }
             catch(Exception ex)
