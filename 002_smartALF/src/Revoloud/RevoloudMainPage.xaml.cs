@@ -175,7 +175,6 @@ namespace smartALF.Revoloud
                 }
 
                 _measurement = new RevoloudMeasurement(range, Environment.TickCount);
-                _colors = null;
                 ShowResult(new int[RevoloudMeasurement.CELLS]);
                 await RunMeasurement();
             }
