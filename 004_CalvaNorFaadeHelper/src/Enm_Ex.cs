@@ -16,6 +16,11 @@ namespace CalvaNor.FaçadeHelper
 		throw_exception,
 
 		// Names of other versions, each the value with the same meaning
-		MitException = throw_exception
+		MitException = throw_exception,
+		WithException = throw_exception,
+		yes = throw_exception,
+		ÜblicheVerwendung = throw_exception,
+		NET = dont_throw_exception,
+		NichtVerwenden = dont_throw_exception
 	}
 }

@@ -34,6 +34,11 @@ namespace CalvaNor.FaçadeHelper
 		/// removed/unlocked because it does not exist.
 		/// </summary>
 		[EnumMember]
-		Error_Lock_With_This_Number_Does_Not_Exist = 3
+		Error_Lock_With_This_Number_Does_Not_Exist = 3,
+
+		// Names of other versions, each the value with the same meaning
+		ok = OK,
+		error = Error_Other,
+		lockNumberInvalid = Error_Lock_With_This_Number_Does_Not_Exist
 	}
 }

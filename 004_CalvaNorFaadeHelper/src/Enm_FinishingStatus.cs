@@ -28,6 +28,18 @@ namespace CalvaNor.FaçadeHelper
 		/// <summary>
 		/// Finishing status could not be retrieved.
 		/// </summary>
-		Unknown_error_retrieving_status
+		Unknown_error_retrieving_status,
+
+		// Names of other versions, each the value with the same meaning
+		NotYetStarted = Not_finished,
+		is_not_finishing = Not_finished,
+		NichtGestartet = Not_finished,
+		Unknown = Not_finished,
+		Running = Finishing,
+		Done = Finished,
+		Success = Finished,
+		Failed = Finishing_failed,
+		Unterbrochen = Finishing_failed,
+		ErrorRetrievingStatus = Unknown_error_retrieving_status
 	}
 }

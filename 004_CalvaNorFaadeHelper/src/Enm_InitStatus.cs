@@ -28,6 +28,19 @@ namespace CalvaNor.FaçadeHelper
 		/// <summary>
 		/// Initialization status could not be retrieved.
 		/// </summary>
-		Unknown_error_retrieving_status
+		Unknown_error_retrieving_status,
+
+		// Names of other versions, each the value with the same meaning
+		is_not_initialized = Not_initialized,
+		Unknown = Not_initialized,
+		is_initializing = Initializing,
+		Running = Initializing,
+		is_initialized = Initialized,
+		Success = Initialized,
+		Fertig = Initialized,
+		init_error = Initialization_failed,
+		Failed = Initialization_failed,
+		Unterbrochen = Initialization_failed,
+		ErrorRetrievingStatus = Unknown_error_retrieving_status
 	}
 }

@@ -13,6 +13,12 @@ namespace CalvaNor.FaçadeHelper
 		/// <summary>
 		/// Initialize volume to maximum.
 		/// </summary>
-		Maximum
+		Maximum,
+
+		// Names of other versions, each the value with the same meaning
+		MinimalLautstärke = Minimum,
+		neverChange = Minimum,
+		MaximaleLautstärke = Maximum,
+		maxVol = Maximum
 	}
 }

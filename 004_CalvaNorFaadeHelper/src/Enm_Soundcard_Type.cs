@@ -22,7 +22,12 @@ namespace CalvaNor.FaçadeHelper
 		/// <summary>
 		/// The soundcard is considered as second by Facade.
 		/// </summary>
-		Second_Managed_Soundcard
+		Second_Managed_Soundcard,
+
+		// Names of other versions, each the value with the same meaning
+		None_so_far = Not_Managed,
+		First = First_Managed_Soundcard,
+		Second = Second_Managed_Soundcard
 	}
 
 	/// <summary>

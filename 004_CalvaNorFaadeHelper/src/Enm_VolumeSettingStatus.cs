@@ -35,6 +35,21 @@ namespace CalvaNor.FaçadeHelper
 		/// <summary>
 		/// Volume setting status could not be retrieved.
 		/// </summary>
-		Unknown_error_retrieving_status = 4
+		Unknown_error_retrieving_status = 4,
+
+		// Names of other versions, each the value with the same meaning
+		NOT_YET_STARTED = Volume_not_set,
+		RUNNING = Setting_volume,
+		FINISHED = Volume_set,
+		FAILED = Setting_volume_failed,
+		_5_Terminated = None_operation_does_not_exist,
+		_4_SoundcardError = Setting_volume_failed,
+		_3_ComponentError = Setting_volume_failed,
+		ParameterError = Unknown_error_retrieving_status,
+		MainThreadOk = Volume_not_set,
+		MainThreadWorking = Setting_volume,
+		MainThreadError = Setting_volume_failed,
+		TimingThreadWork = Volume_set,
+		MainThreadErrorFinally = Setting_volume_failed
 	}
 }

@@ -940,7 +940,7 @@ namespace CalvaNor.Hardware
                 #region Check params.
 
                 if(device == null) { throw new ArgumentNullException(nameof(device)); }
-                OpLockCoordinator.RequireLock(Enm_OpLock_Type.Soundcard_Change_Params, Enm_OpLock_Type.Use_Standard_NObservers, "DeviceHelper.SetVolume");
+                OpLockCoordinator.RequireLock(new[] { Enm_OpLock_Type.Soundcard_Change_Params, Enm_OpLock_Type.Use_Standard_NObservers }, "DeviceHelper.SetVolume");
 
                 FullDevice firstCheckedDevice;
                 lock (_deviceLock)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using CalvaNor.Base;
-using static CalvaNor.FaçadeHelper;
+using CalvaNor.FaçadeHelper;
 
 namespace CalvaNor.InnerFaçade
 {

@@ -227,7 +227,7 @@ namespace CalvaNor.InnerFaçade {
             var rVal = Enm_SC_Result.LautstärkestatusAbfragenHatAllgmeinenFehler;
             // The defaults report Busy with volume -1. A caller that ignores the result code sees
             // "still working" rather than a finished state if Get_Status throws.
-            setVolumeStatus = (int)Enm_SetVolumeStatus.Busy;
+            setVolumeStatus = (int)Enm_VolumeSettingStatus.Setting_volume;
             setVolumeError = 0;
             volumePercent = -1;
             fileNumber_withErrorDetails = -1;

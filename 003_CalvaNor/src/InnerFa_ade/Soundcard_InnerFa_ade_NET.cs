@@ -519,7 +519,7 @@ namespace CalvaNor.InnerFaçade
                 }
 
                 // set primary now ...
-                var deviceSetRes = EarTrumpetHelper.DeviceSet.SetPrimaryDeviceNumber(newPrimarySoundcardNo, withSelectPolicy: true, TimeSpan.FromMinutes(1));
+                var deviceSetRes = EarTrumpetHelper.DeviceSet.SetPrimaryDeviceNumber(newPrimarySoundcardNo, wait_until_device_set: true, TimeSpan.FromMinutes(1));
                 // Three separate failure cases are checked: no result, a non-OK result, and an OK
                 // result that still carries error text.
                 if (deviceSetRes == null)

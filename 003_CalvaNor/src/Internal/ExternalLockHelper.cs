@@ -82,11 +82,11 @@ namespace CalvaNor.Internal
                 // As last step, in order to prevent standard device oder vol changes etc. at time of lock acquisition (and 
                 // keep lock release as possibly last parts of the locking operation) suspend those now and re-enable them after the lock has been released:
 
-                DeviceHelper.Suspend_Handling_StandardDeviceChangeEvents(suspend: true);
+                DeviceHelper.Suspend_Handling_StandardDeviceChangeEvents(shallSuspend: true);
                 // Suspension comes after acquiring the lock, so default-device and volume handling
                 // run normally while waiting.
-                DeviceHelper.SuspendVolumeSupervision(suspend: true);
-                DeviceHelper.SuspendEffects(suspend: true);
+                DeviceHelper.SuspendVolumeSupervision(shallSuspend: true);
+                DeviceHelper.SuspendEffects(shallSuspend: true);
 
 
                 // 3.) Finished with success:
@@ -145,9 +145,9 @@ namespace CalvaNor.Internal
 
                 // Re-enabled even though EndLock only logs its own errors, so handling resumes
                 // regardless of the coordinator's outcome.
-                DeviceHelper.Suspend_Handling_StandardDeviceChangeEvents(suspend: false);
-                DeviceHelper.SuspendVolumeSupervision(suspend: false);
-                DeviceHelper.SuspendEffects(suspend: false);
+                DeviceHelper.Suspend_Handling_StandardDeviceChangeEvents(shallSuspend: false);
+                DeviceHelper.SuspendVolumeSupervision(shallSuspend: false);
+                DeviceHelper.SuspendEffects(shallSuspend: false);
 
 
                 // 3.) Finished with success:

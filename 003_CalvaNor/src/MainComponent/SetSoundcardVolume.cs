@@ -258,7 +258,7 @@ namespace CalvaNor.MainComponent
                     // Only numbers 1 and 2 are handled; any other number ends as FAILED via the
                     // catch below.
                     if (SoundcardNumber == 1)
-                        DeviceHelper.SetVolume(DeviceHelper.FirstDevice, Enm_VolumeType.MASTER, VolumePercent, changes);
+                        DeviceHelper.SetVolume(DeviceHelper.FirstDevice, Enm_VolumeType.MASTER, VolumePercent, changes, false, 1);
 
                     else if (SoundcardNumber == 2)
                     {
@@ -267,7 +267,7 @@ namespace CalvaNor.MainComponent
                         if (DeviceHelper.SecondDevice == null)
                             throw new InvalidOperationException("The second soundcard is not configured, or has not been found.");
 
-                        DeviceHelper.SetVolume(DeviceHelper.SecondDevice, Enm_VolumeType.MASTER, VolumePercent, changes);
+                        DeviceHelper.SetVolume(DeviceHelper.SecondDevice, Enm_VolumeType.MASTER, VolumePercent, changes, false, 2);
 
                     }
                     else

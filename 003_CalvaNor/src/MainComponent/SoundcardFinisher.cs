@@ -135,7 +135,7 @@ namespace CalvaNor.MainComponent
             catch (Exception ex)
             {
                 // Exceptions without their own result map to UnchangeableError.
-                Enm_SC_Result result = ex.ToResult(exFailed: Enm_SC_Result.UnchangeableError);
+                Enm_SC_Result result = ex.ToResult(standardResult: Enm_SC_Result.UnchangeableError);
                 String msg = $"SoundcardFinisher.StartFinishing error (CalvaNor component cannot be used any more - restart program to use it again): {Environment.NewLine}   {result}: ";
                 SCLogger.Log($"{msg}{ex.FullMessage_ForLog()}");
                 CallbackHelperMain.LogError(result, $"{msg}{ex.FullMessage_ForUI()}");
@@ -316,7 +316,7 @@ namespace CalvaNor.MainComponent
                         {
                             // The ref argument may update the file number that Status hands out to
                             // clients.
-                            DetailsWriter.SaveDetails("Soundcard finishing", changes, ref _fileNumber_withErrorDetails);
+                            DetailsWriter.SaveDetails("Soundcard finishing", changes, out _fileNumber_withErrorDetails);
                         }
 
                         #region Check if all changes from init have been reset
@@ -360,7 +360,7 @@ namespace CalvaNor.MainComponent
             catch (Exception ex)
             {
                 // Exceptions without their own result map to UnchangeableError.
-                Enm_SC_Result result = ex.ToResult(exFailed: Enm_SC_Result.UnchangeableError);
+                Enm_SC_Result result = ex.ToResult(standardResult: Enm_SC_Result.UnchangeableError);
                 Enm_FinishingStatus status = Enm_FinishingStatus.Failed;
 
                 String msg = $"SoundcardFinisher.FinishSoundcard error (finishing CalvaNor failed - the soundcard interface is in an undefined, most probably non-functional state):{Environment.NewLine}   {result}: ";

@@ -262,7 +262,7 @@ namespace CalvaNor.MainComponent
           if (ChangeHelper.HasError(allChanges))
           {
             // Details:
-            DetailsWriter.SaveDetails("Soundcard initialization", allChanges, ref _fileNumber_withErrorDetails);
+            DetailsWriter.SaveDetails("Soundcard initialization", allChanges, out _fileNumber_withErrorDetails);
           }
         }
 
@@ -281,7 +281,7 @@ namespace CalvaNor.MainComponent
           Enm_TypeOfChange typeOfChange_forSCResult = ChangeHelper.GetMostImportant_TypeOfChange(failedChanges);
           Enm_SC_Result sCResult = ChangeHelper.GetSCResult(typeOfChange_forSCResult);
           var failedChangesS = String.Join(Environment.NewLine + "   ", failedChanges.Select(ä => ä.Describe()));
-          throw new ExceptionWithSCResult(sCResult, "{0} single changes have failed:{1}   {2}".FormatWith(failedChanges.Count, Environment.NewLine, failedChangesS), saveDetails: true);
+          throw new ExceptionWithSCResult(sCResult, "{0} single changes have failed:{1}   {2}".FormatWith(failedChanges.Count, Environment.NewLine, failedChangesS), includeResultIntoMessage: true);
         }
 
         SCLogger.Log(String.Format("SoundcardInitializer.InitSoundcard (set volume to: {0}): FINISHED - CalvaNor has been initialized successfully.", initVolume));     

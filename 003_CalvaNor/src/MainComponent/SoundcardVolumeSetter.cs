@@ -190,7 +190,7 @@ namespace CalvaNor.MainComponent
           SCLogger.Log(finishMsg);
           // The old operation's coordinating thread is joined before the new one is stored, so two
           // operations for one soundcard never run at once.
-          existing_setOp.Finish(finishMsg, finishCoordinatingThread: true, joinCoordinatingThread: true);
+          existing_setOp.Finish(finishMsg, finish_because_other_set_volume_operation_is_now_running: true, waiting: true);
         }
 
         // Start new volume-set-operation:
@@ -235,7 +235,7 @@ namespace CalvaNor.MainComponent
             }
             // No join here: the operation failed during start, and a join could block the error
             // path.
-            volOp.Finish("Error in StartSettingVolume: {0}".FormatWith(ex.Message), finishCoordinatingThread: false, joinCoordinatingThread: false);
+            volOp.Finish("Error in StartSettingVolume: {0}".FormatWith(ex.Message), finish_because_other_set_volume_operation_is_now_running: false, waiting: false);
           }
         }
         catch (Exception ex2)

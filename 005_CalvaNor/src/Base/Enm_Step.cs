@@ -16,5 +16,8 @@ namespace CalvaNor.Base
         Resetting_while_running = 2,
         [EnumMember]
         Finalization = 3,
+
+        // Names of other versions, each the value with the same meaning
+        default_step = Initialization
     }
 }

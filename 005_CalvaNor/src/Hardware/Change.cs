@@ -7,8 +7,11 @@ namespace CalvaNor.Hardware {
 
         SoundDevice = 1,
         MMDevice = 2,
-        ETDevice = 3
+        ETDevice = 3,
 
+        // Names of other versions, each the value with the same meaning
+        Soundcard = ETDevice,
+        Windows_MM = MMDevice
     }
 
     public enum Enm_SubDeviceType {
@@ -17,8 +20,17 @@ namespace CalvaNor.Hardware {
         Volume = 2,
         Mute = 3,
         Channel = 4,
-        Session = 5
+        Session = 5,
 
+        // Names of other versions, each the value with the same meaning
+        Main_Volume = Volume,
+        MasterVolume = Volume,
+        Main_Mute = Mute,
+        MasterMute = Mute,
+        Channel_Volume = Channel,
+        ChannelVolume = Channel,
+        Single_Session = Session,
+        SingleSession_Volume = Session
     }
 
     public enum Enm_PartDeviceTyp {
@@ -27,8 +39,14 @@ namespace CalvaNor.Hardware {
         SoundControl = 1,
         Volume = 2,
         Mute = 3,
-        Channel = 4
+        Channel = 4,
 
+        // Names of other versions, each the value with the same meaning
+        Undefined = None,
+        Session_Volume = Volume,
+        Session_Mute = Mute,
+        Session_Channel_Volume = Channel,
+        Percent = Volume
     }
 
     /// <summary>
@@ -50,8 +68,24 @@ namespace CalvaNor.Hardware {
         SetEffects = 3,
 
         [EnumMember]
-        ExternalFaçadeCall = 4
+        ExternalFaçadeCall = 4,
 
+        // Names of other versions, each the value with the same meaning
+        Undefined = None,
+        VOLUME = SetVolume,
+        ChangeVolume = SetVolume,
+        changeVolume = SetVolume,
+        Soundcard_Change_Params = SetVolume,
+        Use_Standard_NObservers = SetVolume,
+        ChangeSoundcard = SetVolume,
+        setEffects = SetEffects,
+        SetEffect = SetEffects,
+        SetEffect_Finishing = SetEffects,
+        SoundcardBlocked = SetEffects,
+        Change_Default_Playback = Change_WindowsStandardDevice,
+        m = Change_WindowsStandardDevice,
+        c = Change_WindowsStandardDevice,
+        ExternalAudio = ExternalFaçadeCall
     }
 
     /// <summary>
@@ -74,7 +108,24 @@ namespace CalvaNor.Hardware {
         Standard_Volume_for_Finish = 3,
 
         // Names of other versions, each the value with the same meaning
-        Standard = Given_Volume
+        Standard = Given_Volume,
+        MASTER = Given_Volume,
+        Percent = Given_Volume,
+        max_Volume = Standard_Volume_for_Init_Maximum,
+        Max = Standard_Volume_for_Init_Maximum,
+        median_Volume = Standard_Volume_for_Init_Minimum,
+        Min = Standard_Volume_for_Init_Minimum,
+        CompleteMute = Standard_Volume_for_Finish,
+        Off = Standard_Volume_for_Finish,
+
+        // Volume types of other versions without a counterpart here; no caller of this version passes them
+        ValueChange = 10,
+        RelativeCurrentChange_Percent = 11,
+        RelativeCurrentChange_0To1 = 12,
+        NonMuteAt = 13,
+        MeterPerSecond = 14,
+        Newton = 15,
+        PammV = 16
     }
 
     [DataContract]
@@ -101,6 +152,16 @@ namespace CalvaNor.Hardware {
         [EnumMember]
         MasterMute = 6,
 
+        // Names of other versions, each the value with the same meaning
+        MainMute = MasterMute,
+        MainVolume = MasterVolume,
+        Mute = MasterMute,
+        Volume = MasterVolume,
+        SoundcardMute_To_PC = MasterMute,
+        SoundcardVolume_To_PC = MasterVolume,
+        SoundcardVolume_To_PC_Channel = ChannelVolume,
+        SoundcardVolume_To_PC_Session = SessionVolume,
+        SoundcardMute_To_PC_Session = SessionMute
     }
 
     [DataContract]
@@ -119,8 +180,23 @@ namespace CalvaNor.Hardware {
         Standard_Value_for_Start = 3,
 
         [EnumMember]
-        Standard_Value_for_Finishing = 4
+        Standard_Value_for_Finishing = 4,
 
+        // Names of other versions, each the value with the same meaning
+        SetByReset = Reset_to_previous_value,
+        Changed_by_ResetValue = Reset_to_previous_value,
+        Reset = Reset_to_previous_value,
+        Not_Specified = Undefined,
+        Unknown = Undefined,
+        VolumePercent = Explicit_Value,
+        Logical = Explicit_Value,
+        Physical = Explicit_Value,
+        Sensorik = Explicit_Value,
+        SetByValueChange = Explicit_Value,
+        SetByRelativeCurrentChange = Explicit_Value,
+        SetBySimpleChange = Explicit_Value,
+        MinMaxFromVolumeType = Standard_Value_for_Start,
+        OffFromVolumeType = Standard_Value_for_Finishing
     }
 
     /// <summary>

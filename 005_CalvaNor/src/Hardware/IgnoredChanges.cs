@@ -33,10 +33,10 @@ namespace CalvaNor.Hardware
         #region Changes
         public static ResetChange_And_Value<TVolume> Get_ResetChange_and_Volume<TVolume>
         (this System.Collections.ObjectModel.ReadOnlyCollection<IChange> changes_toReset,
-            Enm_DeviceType deviceType, string deviceName,
-            Enm_SubDeviceType subDeviceType, string subDeviceName = null,
-            Enm_PartDeviceTyp partDeviceType = Enm_PartDeviceTyp.None, string partDeviceName = null,
-            double? minVolume = null, double? maxVolume = null )
+            Enm_DeviceType desiredType, string desiredDeviceName,
+            Enm_SubDeviceType desiredDeviceSubtype, string desiredSubDeviceName = null,
+            Enm_PartDeviceTyp desiredPartDeviceType = Enm_PartDeviceTyp.None, string desiredPartDeviceName = null,
+            double? desiredMinimum = null, double? desiredMaximum = null )
             where TVolume : struct
         {
             try
@@ -46,17 +46,17 @@ namespace CalvaNor.Hardware
 
                 // find change
                 Change<TVolume>
-                change = changes_toReset.GetSuitable<TVolume>(deviceType, deviceName,
-                                                        subDeviceType, subDeviceName,
-                                                        partDeviceType, partDeviceName);
+                change = changes_toReset.GetSuitable<TVolume>(desiredType, desiredDeviceName,
+                                                        desiredDeviceSubtype, desiredSubDeviceName,
+                                                        desiredPartDeviceType, desiredPartDeviceName);
                 if (change == null)
                 {
                     SCLogger.Log(
                           $"ChangeHelper.Get_ResetChange_and_Volume<{typeof(TVolume).Name}> " +
                           $"- Warning: Could not find a suitable change" + Environment.NewLine +
-                          $"   - for {deviceType} \"{deviceName}\" " +
-                          $"-> {subDeviceType} \"{subDeviceName}\" " +
-                          $"-> {partDeviceType} \"{partDeviceName}\" " +
+                          $"   - for {desiredType} \"{desiredDeviceName}\" " +
+                          $"-> {desiredDeviceSubtype} \"{desiredSubDeviceName}\" " +
+                          $"-> {desiredPartDeviceType} \"{desiredPartDeviceName}\" " +
                           $"among these {changes_toReset.GetLength()} changes: " + Environment.NewLine +
                           $"   {(string.Join(separator: Environment.NewLine + "   ", values: changes_toReset.Select(  ch => ch.Describe()  )))}");
                     return null;
@@ -84,7 +84,7 @@ namespace CalvaNor.Hardware
                 if (change is FailedChange<TVolume> f_change)
                 {
                     var oldAndNewVolume = f_change.OldAndNewVolume;
-                    if (oldAndNewVolume.IsValid(min: minVolume, max: maxVolume))
+                    if (oldAndNewVolume.IsValid(min: desiredMinimum, max: desiredMaximum))
                         return new ResetChange_And_Value<TVolume>(change, oldAndNewVolume);
                     else
                         return null;
@@ -99,9 +99,9 @@ namespace CalvaNor.Hardware
                 SCLogger.Log(
                     $"ChangeHelper.Get_ResetChange_and_Volume<{typeof(TVolume).Name}> " +
                     $"- error while searching for suiting change - will return NULL:" + 
-                    $"{Environment.NewLine}   - for {deviceType} \"{deviceName}\" " +
-                    $"-> {subDeviceType} \"{subDeviceName}\" " +
-                    $"-> {partDeviceType} \"{partDeviceName}\"" + Environment.NewLine + 
+                    $"{Environment.NewLine}   - for {desiredType} \"{desiredDeviceName}\" " +
+                    $"-> {desiredDeviceSubtype} \"{desiredSubDeviceName}\" " +
+                    $"-> {desiredPartDeviceType} \"{desiredPartDeviceName}\"" + Environment.NewLine + 
                     $"   Error details: {ex.FullMessage_ForLog()}");
                 return null;
             }

@@ -266,7 +266,7 @@ namespace CalvaNor.Hardware.ET
 		/// Fixed size of 20: channel indexes 0..19 are the only ones that can be stored or reset.
 		/// ResetChannelVolume rejects any other index.
 		/// </summary>
-		private ChannelVolumeChange[] _channelVolumeChanges = Base.SoundcardBaseExtensions.CreateArray<ChannelVolumeChange>(null, 20); // I reckon that a device can have max 20 channels.
+		private ChannelVolumeChange[] _channelVolumeChanges = Base.SoundcardBaseExtensions.CreateArray<ChannelVolumeChange>((ChannelVolumeChange)null, 20); // I reckon that a device can have max 20 channels.
 		/// <summary>
 		/// One lock per channel slot, created up front so that every index 0..19 always has a lock
 		/// object.

@@ -362,8 +362,8 @@ namespace CalvaNor.Hardware.SD
     public static class VolumeLimitHelper
     {
 
-        public static readonly ReadOnlyDictionary<Enm_MixerControlType, VolumeLimits> VOLUME_LIMITS =
-            new ReadOnlyDictionary<Enm_MixerControlType, VolumeLimits>(new Dictionary<Enm_MixerControlType, VolumeLimits>()
+        public static readonly Base.ReadOnlyDictionary<Enm_MixerControlType, VolumeLimits> VOLUME_LIMITS =
+            new Base.ReadOnlyDictionary<Enm_MixerControlType, VolumeLimits>(new Dictionary<Enm_MixerControlType, VolumeLimits>()
             {
                 //inspired by https://www.codeproject.com/Articles/16201/Mixer-API-in-C-Part-II
 

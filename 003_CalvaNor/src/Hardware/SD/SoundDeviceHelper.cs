@@ -133,7 +133,7 @@ namespace CalvaNor.Hardware.SD
                                     try
                                     {
                                         String bestDeviceName = asSoundDevicesProductNames.GetString_WithLongestCommonBeginning(sdSoundcard.Name, out nextMinLength,
-                                            caseInsensitive: true);
+                                            ignoreCase: true);
                                         if (!String.IsNullOrWhiteSpace(bestDeviceName) && nextMinLength >= SoundcardCompareHelper.MINIMUM_LENGTH_SOUNDCARD_NAME_COMPARISON)
                                         { //Selected sound device might be unique
                                             SoundDevice asSoundDevice = remainingSoundDevices.Where(dev => dev.ProductName_32 == bestDeviceName).First();
