@@ -23,6 +23,28 @@ namespace EarTrumpet.DataModel.WindowsAudio.Internal
         float Level { get; set; }
     }
 
+    /// <summary>Level 0..1 of one channel of a device or a session; a write is reported to the owner.</summary>
+    internal class Channel : IAudioDeviceChannel, IAudioDeviceSessionChannel
+    {
+        private readonly Action _changed;
+        private float _level = 1f;
+
+        public Channel(Action changed)
+        {
+            _changed = changed;
+        }
+
+        public float Level
+        {
+            get { return _level; }
+            set
+            {
+                _level = Math.Max(0f, Math.Min(1f, value));
+                _changed();
+            }
+        }
+    }
+
     public class AudioDeviceManager : IAudioDeviceManager
     {
         private static readonly Dictionary<AudioDeviceKind, AudioDeviceManager> _managers = new Dictionary<AudioDeviceKind, AudioDeviceManager>();
@@ -123,27 +145,6 @@ namespace EarTrumpet.DataModel.WindowsAudio.Internal
 
     public class AudioDevice : IAudioDevice
     {
-        private class Channel : IAudioDeviceChannel
-        {
-            private readonly AudioDevice _device;
-            private float _level = 1f;
-
-            public Channel(AudioDevice device)
-            {
-                _device = device;
-            }
-
-            public float Level
-            {
-                get { return _level; }
-                set
-                {
-                    _level = Math.Max(0f, Math.Min(1f, value));
-                    _device.RaiseVolumeChanged(Guid.Empty);
-                }
-            }
-        }
-
         private class EndpointVolume : IAudioEndpointVolume
         {
             private readonly AudioDevice _device;
@@ -204,7 +205,7 @@ namespace EarTrumpet.DataModel.WindowsAudio.Internal
             _minimumDb = minimumDb;
             _maximumDb = maximumDb;
             _volumeDb = volumeDb;
-            _channels = Enumerable.Range(0, channelCount).Select(i => new Channel(this)).ToArray();
+            _channels = Enumerable.Range(0, channelCount).Select(i => new Channel(() => RaiseVolumeChanged(Guid.Empty))).ToArray();
             DeviceVolume = new EndpointVolume(this);
             Sessions = new AudioDeviceSessionCollection();
         }
@@ -280,27 +281,6 @@ namespace EarTrumpet.DataModel.WindowsAudio.Internal
 
     public class AudioDeviceSession : IAudioDeviceSession
     {
-        private class Channel : IAudioDeviceSessionChannel
-        {
-            private readonly AudioDeviceSession _session;
-            private float _level = 1f;
-
-            public Channel(AudioDeviceSession session)
-            {
-                _session = session;
-            }
-
-            public float Level
-            {
-                get { return _level; }
-                set
-                {
-                    _level = Math.Max(0f, Math.Min(1f, value));
-                    _session.ChannelVolumesChanged?.Invoke(_session, _session._channels.Select(ch => ch.Level).ToArray(), Guid.Empty);
-                }
-            }
-        }
-
         private readonly Channel[] _channels;
         private float _volume = 1f;
         private bool _isMuted;
@@ -315,7 +295,8 @@ namespace EarTrumpet.DataModel.WindowsAudio.Internal
             Parent = parent;
             ExeName = exeName;
             State = SessionState.Active;
-            _channels = Enumerable.Range(0, channelCount).Select(i => new Channel(this)).ToArray();
+            _channels = Enumerable.Range(0, channelCount).Select(i => new Channel(() =>
+                ChannelVolumesChanged?.Invoke(this, _channels.Select(ch => ch.Level).ToArray(), Guid.Empty))).ToArray();
         }
 
         public string ExeName { get; }
