@@ -149,8 +149,13 @@ namespace Program.Tests
             var d = Initialized();
             var audioLock = F.StartAudioLock();
             F.StartSettingVolume(1, 50f);
-            Thread.Sleep(300);
-            F.GetStatus_SettingVolume(1, out var whileLocked, out _, out _, out _);
+            Enm_VolumeSettingStatus whileLocked;
+            var waited = Stopwatch.StartNew();
+            do
+            {
+                Thread.Sleep(100);
+                F.GetStatus_SettingVolume(1, out whileLocked, out _, out _, out _);
+            } while (whileLocked == Enm_VolumeSettingStatus.Volume_not_set && waited.Elapsed < TimeSpan.FromSeconds(10));
             float dbWhileLocked = d[1].VolumeDb;
             var end = F.EndAudioLock(audioLock.LockNumber);
             F.WaitForVolumeSetting(1, out _);
