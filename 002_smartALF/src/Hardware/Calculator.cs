@@ -1316,7 +1316,7 @@ namespace smartALF.Hardware
                     // with the data as read.
                     if (calData.StructVer != MY_CALIBRATION_DATA_VERSION && calData.StructVer != MY_CALIBRATION_DATA_VERSION_BEFORE_REVOLOUD)
                     {
-                        SmartAlfExtensions.HandleLocalError((DispatcherObject)System.Windows.Application.Current, $"Calibrator.ReadCalibrationData warning: The data version of calibration data in hardware ({calData.StructVer}) is different from the version expected by this software ({MY_CALIBRATION_DATA_VERSION}).{Environment.NewLine}Please install matching software versions of this smartALF software and calibration tool.", null, true);
+                        WarnAboutDataVersion(calData.StructVer);
                     }
 
                     // Context and entry array share one array instance. The Set* methods write
@@ -1342,6 +1342,15 @@ namespace smartALF.Hardware
 
                     throw new Exception("Calibrator.ReadCalibrationData Error: ", ex);
                 }
+            }
+
+            /// <summary>
+            /// In its own method, so that reading calibration data loads the UI assembly
+            /// (PresentationFramework) only when this warning is shown.
+            /// </summary>
+            private static void WarnAboutDataVersion(int structVer)
+            {
+                SmartAlfExtensions.HandleLocalError((DispatcherObject)System.Windows.Application.Current, $"Calibrator.ReadCalibrationData warning: The data version of calibration data in hardware ({structVer}) is different from the version expected by this software ({MY_CALIBRATION_DATA_VERSION}).{Environment.NewLine}Please install matching software versions of this smartALF software and calibration tool.", null, true);
             }
 
             /// <summary>
