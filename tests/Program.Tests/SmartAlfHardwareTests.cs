@@ -132,6 +132,19 @@ namespace Program.Tests
             Assert.Equal(expired, CalibratorPublic.ReadCalibrationDateIsExpired());
         }
 
+        /// <summary>
+        /// The search lists the stand-in's device and accepts it as smartALF's FTDI chip, then needs
+        /// Windows' device registry, which this machine lacks: the hardware counts as not found.
+        /// </summary>
+        [Fact]
+        public void FindFTDI_AcceptsTheSmartAlfChip_ThenFailsWithoutItsRegistryEntries()
+        {
+            var error = Assert.ThrowsAny<Exception>(() => FTDISearchHelper.FindFTDI().GetAwaiter().GetResult());
+            Assert.Contains("smartALF hardware was not found", error.ToString());
+            Assert.Contains($"SerialNumber {StandInDevice.SerialNumber}", error.ToString());
+            Assert.Contains("FTDI device data not found in registry", error.ToString());
+        }
+
         [Theory]
         [InlineData(Enm_Gain.Gain_0_dB)]
         [InlineData(Enm_Gain.Gain_4_dB)]
