@@ -10,17 +10,14 @@ namespace CoreAudioApi
     public enum EDeviceState
     {
         DEVICE_STATE_ACTIVE = 0x1,
-        DEVICE_STATE_DISABLED = 0x2,
         DEVICE_STATE_NOTPRESENT = 0x4,
-        DEVICE_STATE_UNPLUGGED = 0x8,
-        DEVICE_STATEMASK_ALL = 0xF
+        DEVICE_STATE_UNPLUGGED = 0x8
     }
 
     public enum EDataFlow
     {
         eRender,
-        eCapture,
-        eAll
+        eCapture
     }
 
     public class MMDeviceEnumerator

@@ -10,8 +10,7 @@ namespace EarTrumpet.DataModel.Audio
 {
     public enum AudioDeviceKind
     {
-        Playback,
-        Recording
+        Playback
     }
 
     public enum SessionState

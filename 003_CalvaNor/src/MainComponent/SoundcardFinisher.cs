@@ -314,7 +314,7 @@ namespace CalvaNor.MainComponent
 
                         if (changes.HasError())
                         {
-                            // The ref argument may update the file number that Status hands out to
+                            // The out argument sets the file number that Status hands out to
                             // clients.
                             DetailsWriter.SaveDetails("Soundcard finishing", changes, out _fileNumber_withErrorDetails);
                         }
