@@ -9,9 +9,9 @@ namespace SharpDX.DirectSound
 {
     public class DeviceInformation
     {
-        public Guid DriverGuid { get; set; }
-        public string Description { get; set; }
-        public string ModuleName { get; set; }
+        public Guid DriverGuid { get; }
+        public string Description { get; }
+        public string ModuleName { get; }
     }
 
     public class DirectSound
