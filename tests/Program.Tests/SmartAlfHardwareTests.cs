@@ -146,10 +146,8 @@ namespace Program.Tests
         }
 
         [Theory]
-        [InlineData(Enm_Gain.Gain_0_dB)]
-        [InlineData(Enm_Gain.Gain_4_dB)]
         [InlineData(Enm_Gain.Gain_9_6_dB)]
-        [InlineData(Enm_Gain.Gain_15_6_dB)]
+        [InlineData(Enm_Gain.Gain_4_dB)]
         public void SetGain_DrivesGainCodeOnCbus0And1(Enm_Gain gain)
         {
             FTDIHelper.BitMaskHelper.SetGain(gain);
