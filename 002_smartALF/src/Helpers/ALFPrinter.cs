@@ -1765,7 +1765,7 @@ namespace smartALF.Helpers
       /// </summary>
       /// <param name="colorCode">The color code</param>
       /// <returns>A tuple of the color code, and the picture URL</returns>
-      private static (string, string) GetColorCodeString(int colorCode)
+      internal static (string, string) GetColorCodeString(int colorCode)
       {
          // Codes 1 to 6 run from much softer to extremely loud, each with a fill colour and an
          // icon. Any other value, 0 included, gives a grey cell with the empty icon.

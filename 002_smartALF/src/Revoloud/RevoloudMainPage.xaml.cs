@@ -264,8 +264,10 @@ namespace smartALF.Revoloud
             _colors = colors;
             for (int i = 0; i < colors.Length; i++)
             {
-                _viewModel.Cells[i].CellBackground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(RevoloudMeasurement.ColorOf(colors[i])));
-                _viewModel.Cells[i].SymbolPath = RevoloudMeasurement.SymbolPathOf(colors[i]);
+                // Farbe und Symbol wie im Revoloud-Bericht
+                (string color, string symbol) = ALFPrinter.GetColorCodeString(colors[i]);
+                _viewModel.Cells[i].CellBackground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
+                _viewModel.Cells[i].SymbolPath = "/" + symbol;
             }
         }
 
@@ -432,9 +434,6 @@ namespace smartALF.Revoloud
         /// </summary>
         private static readonly int[] LevelsDb = { 80, 65, 50 };
 
-        private static readonly string[] ColorHex = { "#dddddd", "#4e6ca8", "#9bb7e9", "#8acca3", "#f8d08c", "#ffa3a8", "#cc3239" };
-        private static readonly string[] Symbols = { "empty", "much_softer", "slightly_softer", "normal", "slightly_loud", "much_louder", "extremly_loud" };
-
         public readonly List<int> Ids = new List<int>();
         public readonly List<int> Answers = new List<int>();
         public readonly int[] Range;
@@ -463,10 +462,6 @@ namespace smartALF.Revoloud
         }
 
         public static int LevelDbOf(int id) => LevelsDb[id / BANDS];
-
-        public static string ColorOf(int code) => code > 0 && code < ColorHex.Length ? ColorHex[code] : ColorHex[0];
-
-        public static string SymbolPathOf(int code) => $"/Revoloud/data/map_icons/{(code > 0 && code < Symbols.Length ? Symbols[code] : Symbols[0])}.png";
 
         public static RevoloudReportResult ToReportResult(int[] colors) => new RevoloudReportResult((int[])colors.Clone());
 
