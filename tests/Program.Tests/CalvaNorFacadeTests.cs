@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using CalvaNor.Façade;
 using CalvaNor.FaçadeHelper;
 using EarTrumpet.DataModel.Audio;
+using EarTrumpet.DataModel.WindowsAudio;
 using EarTrumpet.DataModel.WindowsAudio.Internal;
 using Xunit;
 using F = CalvaNor.Façade.SoundcardFaçade_DotNet;
@@ -94,6 +95,23 @@ namespace Program.Tests
             Assert.Equal(new object[] { true, "Headset (USB Audio A)", CardId, "Speakers (USB Audio B)", Card2Id, 0f, 0f }, r);
         }
 
+        private static void ConfiguredCardAbsent()
+        {
+            var other = AudioDeviceManager.Of(AudioDeviceKind.Playback).AddDevice("Speakers (Onboard Audio)", OtherId, volumeDb: -10f);
+            F.SetConfigurationManually_1_Soundcard(new[] { new SoundcardData("Lautsprecher (RENRELIA USB Audio)", CardId) }, false, 0);
+            F.StartInit(Enm_InitVolume.Minimum);
+            try { F.WaitForInit(); }
+            catch (Exception) { }
+            F.InitStatus(out var status, out _, out _);
+            Result(status, other.VolumeDb, other.IsMuted);
+        }
+
+        [Fact]
+        public void InitWithTheConfiguredCardAbsent_FailsAndLeavesTheOtherDevices()
+        {
+            Assert.Equal(new object[] { Enm_InitStatus.Initialization_failed, -10f, false }, Run(ConfiguredCardAbsent));
+        }
+
         private static void SetVolume()
         {
             var d = Initialized();
@@ -142,6 +160,23 @@ namespace Program.Tests
             var r = Run(PrimarySoundcard);
             Assert.Equal(r[2], r[0]);
             Assert.Equal(r[3], r[1]);
+        }
+
+        private static void UserChangesTheDefault()
+        {
+            var d = Initialized();
+            var manager = AudioDeviceManager.Of(AudioDeviceKind.Playback);
+            manager.SetDefaultDevice(d[1], Enm_SetDefaultDevice_Origin.Unknown);
+            var waited = Stopwatch.StartNew();
+            while (manager.Default == d[1] && waited.Elapsed < TimeSpan.FromSeconds(10))
+            { Thread.Sleep(50); }
+            Result(manager.Default.DisplayName);
+        }
+
+        [Fact]
+        public void UsersChangeOfTheDefaultDevice_IsResetToTheWantedOne()
+        {
+            Assert.Equal("Speakers (Onboard Audio)", Run(UserChangesTheDefault)[0]);
         }
 
         private static void AudioLock()

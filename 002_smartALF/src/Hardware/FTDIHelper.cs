@@ -68,8 +68,9 @@ namespace smartALF.Hardware
         }
 
         /// <summary>
-        /// Opens the device of the first successful search, sets the gain to 0 dB and reads the
-        /// calibration data from its EEPROM, then raises InitializationFinished.
+        /// Opens the device whose soundcard CalvaNor chose (the first successful search where the
+        /// soundcard start failed and the user chose to continue), sets the gain to 0 dB and reads
+        /// the calibration data from its EEPROM, then raises InitializationFinished.
         /// </summary>
         public static Task Start_InitializeDevice(FTDISearch[] successfulSearches)
         {
@@ -81,11 +82,13 @@ namespace smartALF.Hardware
                     {
                         throw new ArgumentException("No successful hardware search is given - smartALF hardware was not found.");
                     }
+                    // GetSelectedSearch also tells the removal handler which soundcard to watch.
+                    FTDISearch search = SoundcardWrapper.ShallContinueWithError ? successfulSearches[0] : SoundcardWrapper.GetSelectedSearch();
                     if (successfulSearches.Length > 1)
                     {
-                        ALFLogger.Log($"FTDIHelper.Start_InitializeDevice: {successfulSearches.Length} smartALF devices found - the first one is used.");
+                        ALFLogger.Log($"FTDIHelper.Start_InitializeDevice: {successfulSearches.Length} smartALF devices found - {search.Device_SerialNumber} is used.");
                     }
-                    Open(successfulSearches[0].Device_SerialNumber);
+                    Open(search.Device_SerialNumber);
                     BitMaskHelper.SetGain(Enm_Gain.Gain_0_dB);
                     Calculator.CalibratorPublic.ReadCalibrationData();
 

@@ -102,6 +102,9 @@ namespace smartALF.Hardware
                         try
                         {
                             SoundcardWrapper.WaitForInit();
+                            // The card starts muted; signals reach it only once it is at full volume.
+                            if (!SoundcardWrapper.ShallContinueWithError)
+                                SoundcardWrapper.SetVolume(true);
                         }
                         catch (Exception exc)
                         {

@@ -27,6 +27,8 @@ namespace smartALF.Helpers
         /// </summary>
         private static bool _shallContinueWithError = false; // Wird beim Aufruf 'SoundcardWrapper.WaitForEnd' ausgewertet.
         private static bool _wasStartInitCalled = false;
+        /// <summary>True once the user chose to continue after an initialization error.</summary>
+        public static bool ShallContinueWithError => _shallContinueWithError;
 
         private static System.Collections.Generic.List<Tuple<FTDISearch, SoundcardData>> _searches_and_soundcards = new System.Collections.Generic.List<Tuple<FTDISearch, SoundcardData>>();
 

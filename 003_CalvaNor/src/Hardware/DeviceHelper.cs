@@ -270,8 +270,8 @@ namespace CalvaNor.Hardware
             /// <summary>
             /// Picks the best graded search. Ties on the grade are broken by the longer common name
             /// beginning, and remaining ties by list order. List order is configured-soundcard
-            /// order, then device order, so earlier config entries win ties. Returns null only for
-            /// a null or empty input.
+            /// order, then device order, so earlier config entries win ties. Returns null for a null
+            /// or empty input, and when even the best search found nothing.
             /// </summary>
             public static DeviceSearch GetBestSearchInstance(IEnumerable<DeviceSearch> searchInstances, string description)
             {
@@ -299,6 +299,13 @@ namespace CalvaNor.Hardware
                     int number_of_best_search_result = searchInstances.Where((search) => { return (search != null); })
                                                                       .Select((search) => { return search.SearchResult_AsNumber; })
                                                                       .Max();
+                    if (number_of_best_search_result == (int)Enm_SearchResult.Found_nothing)
+                    {
+                        SCLogger.Log("DeviceSearch.GetBestSearchInstance (" + description + "):" +
+                            Environment.NewLine + "   -> Found nothing, no search has found a device:" +
+                            Environment.NewLine + "   " + all_searches);
+                        return null;
+                    }
 
                     DeviceSearch[] most_important = searchInstances.Where((search) => { return (search.SearchResult_AsNumber == number_of_best_search_result); })
                                                                    .ToArray();

@@ -769,8 +769,9 @@ namespace CalvaNor.Hardware.ET
 				}//catch (Exception ex)
 
 				// Callers must hold an operation lock of kind m or c before the default device may
-				// be changed.
-				OpLockCoordinator.RequireLock(new Enm_OpLock_Type[] { Enm_OpLock_Type.m, Enm_OpLock_Type.c }, "EarTrumpetDeviceSet.SelectNewWindowsStandardDevice");
+				// be changed, except for a reset after an outside change, which takes its own m lock.
+				if (originOfChange != Enm_SetDefaultDevice_Origin.Own_Reset_ToWantedState)
+					OpLockCoordinator.RequireLock(new Enm_OpLock_Type[] { Enm_OpLock_Type.m, Enm_OpLock_Type.c }, "EarTrumpetDeviceSet.SelectNewWindowsStandardDevice");
 
 				EarTrumpetDevice[] candidateDevices;
 				if (this._primaryDeviceNumber == 0)
