@@ -17,6 +17,7 @@ namespace Program.Tests
     /// of the EarTrumpet stand-in. The façade keeps one-shot static state, so each scenario runs
     /// in a fresh AppDomain and hands its findings back as an object array.
     /// </summary>
+    [Collection("CalvaNor")] // CalvaNor saves its cards in one file per process: its users run one after the other
     public class CalvaNorFacadeTests
     {
         private const float MinDb = -65.25f;
