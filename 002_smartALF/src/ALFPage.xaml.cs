@@ -71,6 +71,8 @@ namespace smartALF
         private bool AlfStarted;
         public bool _hasStarted;
 
+        public delegate void ScaleClickedHandler(int level, int side);
+
         /// <summary>
         /// server started
         /// </summary>

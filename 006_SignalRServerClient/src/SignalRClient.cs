@@ -307,7 +307,7 @@ namespace SignalRServerClient
             }
             else
             {
-                logoName = "logo" + Path.GetExtension(_logoFilePath);
+                logoName = "logo" + Path.GetExtension(_logoFilePath).ToLower();
             }
             return $"/{_device}/{_snr}/{_hashcode}/{logoName}?t={DateTime.Now.Ticks}";
         }
@@ -1533,7 +1533,7 @@ namespace SignalRServerClient
                     }
                     else
                     {
-                        extension = "logo" + Path.GetExtension(_logoFilePath);
+                        extension = "logo" + Path.GetExtension(_logoFilePath).ToLower();
                     }
 
                     string updatedUrl = $"/{_device}/{_snr}/{_hashcode}/{extension}?t={System.DateTime.Now.Ticks}";

@@ -23,7 +23,7 @@ namespace LiveViewServer
         public readonly Dictionary<string, (string Method, object[] Args)> State = new Dictionary<string, (string, object[])>();
         public readonly Dictionary<string, string> Browsers = new Dictionary<string, string>();
         public readonly Dictionary<string, string> PendingClicks = new Dictionary<string, string>();
-        public readonly Dictionary<string, (byte[] Data, string FileName)> Files = new Dictionary<string, (byte[], string)>(StringComparer.OrdinalIgnoreCase);
+        public readonly Dictionary<string, (byte[] Data, string FileName)> Files = new Dictionary<string, (byte[], string)>(StringComparer.Ordinal);
 
         public string Group => "view:" + Device + "/" + Snr;
     }

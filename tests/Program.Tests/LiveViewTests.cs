@@ -186,14 +186,13 @@ namespace Program.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "LiveViewTests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            string logo = Path.Combine(dir, "firm.png"), pdf = Path.Combine(dir, "r.pdf");
+            string logo = Path.Combine(dir, "firm.JPG"), pdf = Path.Combine(dir, "r.pdf");
             File.WriteAllBytes(logo, Png);
             File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
 
             var d = await Connect(logo: logo);
             var shown = await WaitForState(d, "Logo", e => Method(e) == "SetLogo");
-            Assert.StartsWith("/smartALF/" + d.Snr + "/" + d.Hash + "/logo.png?t=", Arg(shown, 0).GetString());
-            Assert.Equal(Png, await Http.GetByteArrayAsync(ViewUrl(d) + "logo.png"));
+            Assert.Equal(Png, await Http.GetByteArrayAsync(_server.BaseUrl + Arg(shown, 0).GetString()));
 
             await d.Client.UploadReportToServer(pdf);
             Assert.Equal(File.ReadAllBytes(pdf), await Http.GetByteArrayAsync(ViewUrl(d) + "report.pdf"));

@@ -1,9 +1,7 @@
-using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using smartALF.CustomUserControl.SettingsPages;
-using smartALF.CustomUiControls;
 
 namespace smartALF.CustomUserControl
 {
@@ -38,25 +36,7 @@ namespace smartALF.CustomUserControl
             }
             else
             {
-                var textBox = new TextBox { Text = value };
-                if (restriction == Enm_ValueRestriction.Numeric)
-                {
-                    // A text that is no number is not taken: the user is told, and the old value
-                    // comes back.
-                    string oldValue = value;
-                    textBox.LostFocus += (sender, e) =>
-                    {
-                        if (double.TryParse(textBox.Text, out _))
-                        {
-                            oldValue = textBox.Text;
-                            return;
-                        }
-                        TouchMessageBox.Show(string.Format(SettingsDialogLanguage.msgValueNotNumeric.GetText(), label, textBox.Text) + Environment.NewLine
-                                             + string.Format(SettingsDialogLanguage.useOldValue.GetText(), oldValue));
-                        textBox.Text = oldValue;
-                    };
-                }
-                control = textBox;
+                control = new TextBox { Text = value };
             }
             control.Margin = new Thickness(5);
             control.MinWidth = 200;

@@ -220,12 +220,17 @@ namespace smartALF.Revoloud
 
         /// <summary>
         /// Ends a running measurement: the playback stops, the wait for an answer ends, and the
-        /// answers given so far are evaluated.
+        /// answers given so far are evaluated. They are marked as unreported at once, because the
+        /// evaluation comes later and a closing program asks for the report now.
         /// </summary>
         public void StopRevoloud()
         {
             ALFLogger.Log("RevoloudMainPage.StopRevoloud");
             _cancellation?.Cancel();
+            if (_measurement?.Answers.Count > 0)
+            {
+                HasDataRevoloudObserver.Set_HasData();
+            }
         }
 
         /// <summary>

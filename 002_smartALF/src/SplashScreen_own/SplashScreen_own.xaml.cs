@@ -302,13 +302,13 @@ namespace smartALF.SplashScreen_own
                 ALFPage.Instance.currentApplication = Enm_Applictaion.smartALF;
                 main.MainContent.Content = ALFPage.Instance;
                 await UpdateStatus(SplashScreenLanguage.startingsmartALF.GetText());
-                SplashImage.Source = new BitmapImage(new Uri("../Revoloud/smartALF_Logo.png", UriKind.Relative));
+                SplashImage.Source = new BitmapImage(new Uri("pack://application:,,,/Revoloud/smartALF_Logo.png"));
                 SplashImage.Width = 200;
                 return;
             }
             else if (smartALF.Properties.Settings.Default.AutomaticProgramStart == 1 && _hasRevoloudLicense)
             {
-                SplashImage.Source = new BitmapImage(new Uri("../Revoloud/revoloud_Logo_RGB.png", UriKind.Relative));
+                SplashImage.Source = new BitmapImage(new Uri("pack://application:,,,/Revoloud/revoloud_Logo_RGB.png"));
                 SplashImage.Width = 200;
                 ALFPage.Instance.currentApplication = Enm_Applictaion.revoloud;
                 RevoloudMainPage.Instance.StartRevoloudApplication();

@@ -56,8 +56,8 @@ namespace smartALF.CustomUserControl.SettingsPages
             // originalSettings.userLanguage keeps its previous value.
             for (var i = 0; i < _languageCheckboxes.Count; i++)
             {
-                // Tags hold culture names such as "de-DE" and are compared exactly with the stored
-                // setting.
+                // Tags hold the two-letter language codes such as "de" that LanguageHelper stores,
+                // and are compared exactly with the stored setting.
                 if (_languageCheckboxes[i].CheckBox.Tag.ToString() == Properties.Settings.Default.language)
                 {
                     _languageCheckboxes[i].CheckBox.IsChecked = true;
