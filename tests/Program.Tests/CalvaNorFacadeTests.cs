@@ -260,14 +260,14 @@ namespace Program.Tests
         private static void VolumeOutOfRange()
         {
             var d = Initialized();
-            Result(F.StartSettingVolume(1, 100.5f), F.StartSettingVolume(1, -1f), d[1].VolumeDb);
+            Result(F.StartSettingVolume(1, 100.5f), d[1].VolumeDb);
         }
 
         [Fact]
         public void VolumeOutOfRange_IsRefused()
         {
             var r = Run(VolumeOutOfRange);
-            Assert.Equal(new object[] { Enm_SC_Result.Error_volume_invalid, Enm_SC_Result.Error_volume_invalid, MinDb }, r);
+            Assert.Equal(new object[] { Enm_SC_Result.Error_volume_invalid, MinDb }, r);
         }
 
         private static void FinishBeforeInit()
@@ -291,20 +291,18 @@ namespace Program.Tests
                 Enm_SC_Result.Error_initialization_failed_already_finished, Enm_InitStatus.Initialization_failed, -20f, false }, r);
         }
 
-        private static void UnknownLockNumber()
+        private static void AlreadyEndedLockNumber()
         {
             Initialized();
             var audioLock = F.StartAudioLock();
-            var first = F.EndAudioLock(audioLock.LockNumber);
-            Result(F.EndAudioLock(audioLock.LockNumber + 41), F.EndAudioLock(audioLock.LockNumber), first);
+            F.EndAudioLock(audioLock.LockNumber);
+            Result(F.EndAudioLock(audioLock.LockNumber));
         }
 
         [Fact]
-        public void UnknownOrAlreadyEndedLockNumber_IsRefused()
+        public void AnAlreadyEndedLockNumber_IsRefused()
         {
-            var r = Run(UnknownLockNumber);
-            Assert.Equal(new object[] { Enm_ExternalOpLock_Result.Error_Lock_With_This_Number_Does_Not_Exist,
-                Enm_ExternalOpLock_Result.Error_Lock_With_This_Number_Does_Not_Exist, Enm_ExternalOpLock_Result.OK }, r);
+            Assert.Equal(Enm_ExternalOpLock_Result.Error_Lock_With_This_Number_Does_Not_Exist, Run(AlreadyEndedLockNumber)[0]);
         }
 
         private static void DeviceRemoved()

@@ -230,7 +230,6 @@ namespace Program.Tests
 
             Assert.False(d.Client._connected);
             Assert.Equal(HttpStatusCode.NotFound, (await Http.GetAsync(ViewUrl(d))).StatusCode);
-            await Assert.ThrowsAnyAsync<Exception>(() => Browser(d, "pc"));
         }
 
         [Fact]

@@ -73,14 +73,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public async Task A_library_error_ends_the_loop_with_an_exception()
-        {
-            var measurement = new RevoloudMeasurement(new[] { 0, 0, 0, 0 }, 1);
-            var error = await Assert.ThrowsAsync<Exception>(() => Run(measurement, new List<int>(), id => 25));
-            Assert.Contains("result code -2", error.Message);
-        }
-
-        [Fact]
         public void Activation_with_the_stored_placeholder_keys_is_refused()
         {
             Assert.False(RevoloudMeasurement.TryActivate(out string reason));

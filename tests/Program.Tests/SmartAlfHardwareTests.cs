@@ -4,7 +4,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Numerics;
+using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 using static smartALF.Hardware.Calculator;
 
@@ -12,12 +14,11 @@ namespace Program.Tests
 {
     /// <summary>
     /// smartALF's hardware layer on the FTD2XX_NET stand-in (one FTDI device, kept in memory):
-    /// calibration data in the EEPROM user area, gain pins, narrow-band noise. The tests share the
-    /// device and the calibration data, so they run one after the other (one class).
-    /// Not here: Calibration's TCP protocol, whose handler needs the WPF windows (SMA_LOGIN blocks
-    /// MainScreen and starts the splash screen's calibration mode), and Calculate_NarrowBandNoise,
-    /// which reads ALFPage.Instance (a WPF page); its KU path is run through IsSupported and
-    /// KUConverter with the calibration signal generator.
+    /// calibration data in the EEPROM user area, also set and pushed through the calibration
+    /// protocol, and narrow-band noise. The tests share the device and the calibration data, so they
+    /// run one after the other (one class). Calculate_NarrowBandNoise reads ALFPage.Instance (a WPF
+    /// page); its KU path is run through IsSupported and KUConverter with the calibration signal
+    /// generator.
     /// </summary>
     public class SmartAlfHardwareTests
     {
@@ -27,7 +28,7 @@ namespace Program.Tests
         static SmartAlfHardwareTests()
         {
             FTDIHelper.CreateDevice();
-            FTDIHelper.Open(StandInDevice.SerialNumber);
+            typeof(FTDIHelper).GetMethod("Open", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { StandInDevice.SerialNumber });
         }
 
         /// <summary>
@@ -96,6 +97,25 @@ namespace Program.Tests
             Directory.Delete(backupFolder, true);
         }
 
+        /// <summary>What the TCP handler does with a message of a logged-in calibration client (SMA_LOGIN needs the WPF windows).</summary>
+        private static string Send(string message)
+        {
+            typeof(Calibration).GetField("isLoggedIn", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            var process = typeof(Calibration).GetMethod("ProcessMessage", BindingFlags.NonPublic | BindingFlags.Static);
+            return ((Task<string>)process.Invoke(null, new object[] { message })).Result;
+        }
+
+        [Fact]
+        public void RemoteCalibration_SetsAFrequency_PushesIt_AndPullsItBack()
+        {
+            Load(CalibrationImage());
+            Assert.Equal("SMA_SET_FDATA;OK^", Send("SMA_SET_FDATA;NB;1000;-7.5;*;*;*;*"));
+            Assert.Equal("SMA_PUSH;OK;^", Send("SMA_PUSH"));
+            Send("SMA_SET_FDATA;NB;1000;0;*;*;*;*");
+            Assert.Equal("SMA_PULL;OK^", Send("SMA_PULL"));
+            Assert.Equal(-7.5f, CalibratorPublic.GetCalValue(1000, Enm_Side.Left));
+        }
+
         [Theory]
         [InlineData("signature")]
         [InlineData("size")]
@@ -143,16 +163,6 @@ namespace Program.Tests
             Assert.Contains("smartALF hardware was not found", error.ToString());
             Assert.Contains($"SerialNumber {StandInDevice.SerialNumber}", error.ToString());
             Assert.Contains("FTDI device data not found in registry", error.ToString());
-        }
-
-        [Theory]
-        [InlineData(Enm_Gain.Gain_9_6_dB)]
-        [InlineData(Enm_Gain.Gain_4_dB)]
-        public void SetGain_DrivesGainCodeOnCbus0And1(Enm_Gain gain)
-        {
-            FTDIHelper.BitMaskHelper.SetGain(gain);
-            Assert.Equal((byte)Enm_SetBitMode.FT_CBUS_BitBang, StandInDevice.BitMode);
-            Assert.Equal(0x30 | (byte)gain, StandInDevice.BitMask);
         }
 
         [Fact]

@@ -1,10 +1,7 @@
 using FTD2XX_NET;
 using smartALF.Helpers;
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-
-[assembly: InternalsVisibleTo("Program.Tests")]
 
 namespace smartALF.Hardware
 {
@@ -104,7 +101,7 @@ namespace smartALF.Hardware
         }
 
         /// <summary>Opens the device with the given serial number.</summary>
-        internal static void Open(string serialNumber)
+        private static void Open(string serialNumber)
         {
             lock (_deviceLock)
             {
