@@ -287,6 +287,12 @@ namespace smartALF.ALFSteps
         {
             try
             {
+                if (!CheckAccess() && Properties.Settings.Default.useHardware)
+                {
+                    Dispatcher.BeginInvoke(new Action(PopulateSubLists));
+                    return;
+                }
+
                 // Both overlay grids are cleared before either band is rebuilt, so overlay entries
                 // from a previous run are not kept.
                 AlfCustomControlOverlay_reduced.Children.Clear();
