@@ -1104,7 +1104,9 @@ namespace smartALF.ALFSteps
                     {
                         if (_outputDevice.PlaybackState == PlaybackState.Playing)
                         {
+                            double progressBeforeStop = _state.ProgressBarValue;
                             StopAudiobook();
+                            _state.SetProgressBarValue(progressBeforeStop);
                             // A loudness change needs a new gain and stream, so playback is
                             // rebuilt rather than adjusted in place. The bar position survives the
                             // stop.
