@@ -390,6 +390,14 @@ namespace smartALF.ALFSteps
                         return;
                     }
 
+                    // A paused device must be stopped before it can be initialised again. The block
+                    // keeps the resulting PlaybackStopped event from restarting playback.
+                    if (outputDevice.PlaybackState == PlaybackState.Paused)
+                    {
+                        replayBlockedUntil = InOneMinute;
+                        outputDevice.Stop();
+                    }
+
 
                     outputDevice.Init(stream);
                     var session = playSession;
