@@ -163,10 +163,10 @@ namespace smartALF.AlfStepsOverlay
                 currentStepFiveElements.First().State.SetIsFirst(true);
                 currentStepFiveElements.Last().State.SetIsLast(true);
 
-                // A fresh list starts at the lowest frequency, so only forward is possible, even
-                // with a single element.
+                // A fresh list starts at the lowest frequency, so only forward is possible, and
+                // only when there is more than one element.
                 FrequencyJumpBackStepFive.IsEnabled = false;
-                FrequencyJumpForwardStepFive.IsEnabled = true;
+                FrequencyJumpForwardStepFive.IsEnabled = currentStepFiveElements.Count > 1;
             }
         }
 
