@@ -249,8 +249,11 @@ namespace smartALF.AlfStepsOverlay
                         // are enabled.
                         _currentComparisonElements.First().State.SetIsFirst(true);
                         _currentComparisonElements.Last().State.SetIsLast(true);
-                        FrequencyJumpBack.IsEnabled = !_currentComparisonElement.State.IsFirst;
-                        FrequencyJumpForward.IsEnabled = !_currentComparisonElement.State.IsLast;
+                        if (_currentComparisonElement != null)
+                        {
+                            FrequencyJumpBack.IsEnabled = !_currentComparisonElement.State.IsFirst;
+                            FrequencyJumpForward.IsEnabled = !_currentComparisonElement.State.IsLast;
+                        }
                     }
                     else
                     {
