@@ -22,6 +22,7 @@ namespace smartALF.AlfStepsOverlay
             _state = state;
             LocalizeStrings();
             _state.Changed += State_Changed;
+            State_Changed(this, EventArgs.Empty);
         }
 
         private void LocalizeStrings()
@@ -39,8 +40,8 @@ namespace smartALF.AlfStepsOverlay
         }
 
         /// <summary>
-        /// Reads the on-screen boxes, which follow the shared state only after a Changed event has
-        /// been raised.
+        /// Reads the on-screen boxes, which follow the shared state from construction and after
+        /// each Changed event.
         /// </summary>
         public bool AreBothCheckBoxesChecked => FirstCheckBox.IsChecked.GetValueOrDefault() && SecondCheckBox.IsChecked.GetValueOrDefault();
 
