@@ -273,6 +273,7 @@ namespace smartALF.ALFSteps
             }
 
             // clear the existing items of the ComboBox to ensure, that it initializes empty
+            AudiobookComboBoxUpdate = true;
             comboBox.Items.Clear();
 
             //seperator pattern

@@ -140,6 +140,8 @@ namespace smartALF.AlfStepsOverlay
             {
                 return;
             }
+            AudiobookComboBoxUpdate = true;
+            LoudnessComboBoxUpdate = true;
             comboBox.Items.Clear();
 
             //Style for the separator for audiobooks
@@ -187,6 +189,7 @@ namespace smartALF.AlfStepsOverlay
             // is at 4.
             comboBox.SelectedIndex = 2 * selectedIndex; // Skipping separator
             AudiobookComboBoxUpdate = false; // Reset it to false, so the next update will be by the user
+            LoudnessComboBoxUpdate = false;
 
         }
 
@@ -278,8 +281,8 @@ namespace smartALF.AlfStepsOverlay
         }
 
         /// <summary>
-        /// Same mirroring as OnNewAudiobook, for the loudness list; this flag is never set on this
-        /// page, so every change is forwarded.
+        /// Same mirroring as OnNewAudiobook, for the loudness list; this flag is set by
+        /// FillWhiteDropDownMenu, so only user changes are forwarded.
         /// </summary>
         private async void OnNewLoudness(object sender, SelectionChangedEventArgs e)
         {
