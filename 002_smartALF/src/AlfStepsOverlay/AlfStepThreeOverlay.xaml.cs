@@ -27,10 +27,9 @@ public partial class AlfStepThreeOverlay : Page
         Step5Grid.Visibility = Visibility.Hidden;
         
         
-        // All three sliders are set from RightEarPercentage, so left and both-ear sliders start at
-        // the right-ear value.
+        // Each slider is set from its own stored ear percentage.
         _rightEarSlider.Value = MainScreen.Instance.AlfStepThreeLogic.VolumeLogic.RightEarPercentage;
-        _leftEarSlider.Value = MainScreen.Instance.AlfStepThreeLogic.VolumeLogic.RightEarPercentage;
-        _bothEarSlider.Value = MainScreen.Instance.AlfStepThreeLogic.VolumeLogic.RightEarPercentage;
+        _leftEarSlider.Value = MainScreen.Instance.AlfStepThreeLogic.VolumeLogic.LeftEarPercentage;
+        _bothEarSlider.Value = MainScreen.Instance.AlfStepThreeLogic.VolumeLogic.BothEarPercentage;
     }
 }
