@@ -136,7 +136,7 @@ namespace smartALF
 
             // Sets per-monitor V2 DPI awareness before any window is created, because it has to be
             // in place before windows exist; the return value is ignored.
-            SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+            SetProcessDpiAwarenessContext(new IntPtr(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2));
 
             var splashscreen_own = new SplashScreen_own.SplashScreen_own()
             {
@@ -152,5 +152,8 @@ namespace smartALF
         /// <returns></returns>
         [System.Runtime.InteropServices.DllImport("user32.dll")]
         public static extern bool SetProcessDpiAwarenessContext(int dpiFlag);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool SetProcessDpiAwarenessContext(IntPtr dpiFlag);
     }
 }
