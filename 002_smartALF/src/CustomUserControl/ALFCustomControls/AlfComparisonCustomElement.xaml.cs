@@ -209,7 +209,7 @@ namespace smartALF.CustomUserControl.ALFCustomControls
                 {
                     if (_state.IsReferenceElement == true)
                     {
-                        CustomYellowProgressBar.Visibility = Visibility.Hidden;
+                        CustomYellowProgressBar.Visibility = _state.IsDisabled ? Visibility.Hidden : Visibility.Visible;
                     }
                     DisabledOverlay.Visibility = _state.IsDisabled ? Visibility.Visible : Visibility.Hidden;
                     IsDisabled = _state.IsDisabled;     // keep dependency property in sync. 
@@ -843,7 +843,14 @@ namespace smartALF.CustomUserControl.ALFCustomControls
             }
             // This runs even after an error in the block above, so the remote display is always
             // reset to blue.
-            await ALFPage.Instance._signalRClient.SetAllBlue();
+            try
+            {
+                await ALFPage.Instance._signalRClient.SetAllBlue();
+            }
+            catch (Exception ex)
+            {
+                ALFLogger.Log("AlfCustomComparisonElement.PauseButton_OnClick: Error while setting all tiles to blue: " + ex.FullMessage_ForLog());
+            }
         }
 
         // Periodic event which indicates that it is time to increase the visualization of the progress bar
