@@ -343,6 +343,7 @@ namespace smartALF.CustomUserControl.ALFCustomControls
                 {
                     // enable reference element
                     this.AlfCustomButtonElement.IsReference = true;
+                    this.AlfCustomButtonElement.IsDisabled = false;
                     this.CustomYellowProgressBar.Visibility = Visibility.Visible;
                 }
             }
@@ -353,9 +354,9 @@ namespace smartALF.CustomUserControl.ALFCustomControls
                 this.PauseButton.Visibility = Visibility.Hidden;
                 this.CustomYellowProgressBar.Visibility = Visibility.Hidden;
                 this.AlfCustomButtonElement.IsReference = false;
-                // The adjusted mark is taken from the check box, not from the state, so the two
-                // stay the same only while CheckBox_OnClick keeps them in step.
-                this.AlfCustomButtonElement.IsAdjusted = CheckBox.IsChecked == true;
+                // The adjusted mark is taken from the state, so it always matches the stored
+                // adjusted value.
+                this.AlfCustomButtonElement.IsAdjusted = this._state.IsAdjusted;
             }
         }
 
