@@ -30,8 +30,8 @@ namespace smartALF.CustomUserControl.ALFCustomControls
 
         /// <summary>
         /// Background reacts only to the property that just changed, so the last of IsAdjusted,
-        /// IsReference or IsActive to change decides the colour; clearing any of them paints red
-        /// even when another flag is still set.
+        /// IsReference or IsActive to change decides the colour; clearing IsAdjusted or IsActive can
+        /// paint red even when another flag is still set.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
@@ -51,7 +51,10 @@ namespace smartALF.CustomUserControl.ALFCustomControls
 
             if (e.Property == IsReferenceProperty)
             {
-                MainContent.Background = IsReference ? (Brush)FindResource("UiBlue") : (Brush)FindResource("CustomRedColor");
+                MainContent.Background = IsReference ? (Brush)FindResource("UiBlue")
+                    : IsAdjusted ? (Brush)FindResource("CustomGreenColor")
+                    : IsActive ? (Brush)FindResource("UiDarkBlue")
+                    : (Brush)FindResource("CustomRedColor");
             }
 
             // Green from IsAdjusted wins over the active blue here, but only when IsActive itself
