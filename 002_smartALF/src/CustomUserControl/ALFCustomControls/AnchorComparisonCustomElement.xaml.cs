@@ -53,7 +53,7 @@ namespace smartALF.CustomUserControl.ALFCustomControls
         /// Order matters: the reference state must be set before frequencies are loaded, and the
         /// tiles must exist before AdaptAlfComparisonCustomElements wires their events. If
         /// calibration data or settings are not ready yet, the tiles are built later through a
-        /// callback, and AdaptAlfComparisonCustomElements has then already run on an empty grid.
+        /// callback, and GetFrequencies wires their events once they are built.
         /// </summary>
         public AnchorComparisonCustomElement(string anchorFrequency,int ku, DisablingGroup elementDisablingGroup, Grid OverlayGrid, List<AlfComparisonState> allStates)
         {
@@ -84,8 +84,6 @@ namespace smartALF.CustomUserControl.ALFCustomControls
             ElementDisablingGroup = elementDisablingGroup;
 
             AdaptReferenceElementText();
-
-            AdaptAlfComparisonCustomElements();
 
             // Registers the reference tile globally so that SetFrequencyRepeats on any anchor
             // element also updates it.
@@ -222,6 +220,8 @@ namespace smartALF.CustomUserControl.ALFCustomControls
 
                 PopulateList(frequencyArray);
 
+                AdaptAlfComparisonCustomElements();
+
             }
             catch (Exception e)
             {
@@ -259,8 +259,8 @@ namespace smartALF.CustomUserControl.ALFCustomControls
                     }
 
                     // Hardware filtering can skip list[0], and then no tile reaches this branch.
-                    // The column index is still i, so skipped frequencies leave empty Auto
-                    // columns.
+                    // Each created tile takes the next column, so skipped frequencies leave no
+                    // column.
                     if (i == 0)
                     {
                         alfComparisonCustomElement = new AlfComparisonCustomElement(state, ElementDisablingGroup)
@@ -323,7 +323,7 @@ namespace smartALF.CustomUserControl.ALFCustomControls
 
                     this.AlfComparisonCustomElementsGrid.Children.Add(alfComparisonCustomElement);
                     this.AlfComparisonCustomElementsGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Auto) });
-                    Grid.SetColumn(alfComparisonCustomElement, i);
+                    Grid.SetColumn(alfComparisonCustomElement, this.AlfComparisonCustomElementsGrid.ColumnDefinitions.Count - 1);
 
                     this._overlayGrid.Children.Add(alfComparisonCustomElementOverlay);
                 }
