@@ -43,13 +43,13 @@ namespace smartALF.CustomUserControl
                 // holds a results bar at the same index, so columns line up.
                 var createdResultsItem = firstResultsItem as AnpassungDeviceTestResultItem;
 
-                // firstResultsItem must be an AnpassungDeviceTestResultItem with at least count
-                // children, otherwise this throws.
+                // Without a first item every slot is visible; otherwise it must have at least count
+                // children, or this throws.
                 var messungFehltButton = new ToggleButton
                 {
                     Margin = new Thickness(23, 15, 48, 15),
                     Style = _measurementMissingButton,
-                    Visibility = createdResultsItem.ResultsSP.Children[i] is AnpassungResultsItem ? Visibility.Visible :Visibility.Hidden
+                    Visibility = createdResultsItem == null ? Visibility.Visible : createdResultsItem.ResultsSP.Children[i] is AnpassungResultsItem ? Visibility.Visible :Visibility.Hidden
                 };
                 // Copy of the loop variable so each handler reports its own column rather than the
                 // final value of i.
