@@ -22,7 +22,7 @@ namespace smartALF.CustomUserControl
 
         #region CustomElementSetup
         /// <summary>
-        /// The text argument is not applied here; the label is only set via SetItem or PegelText.
+        /// The text argument is applied directly to the label, as in SetItem.
         /// </summary>
         public HitAndRemLePegelItem(string text, Brush color)
         {
@@ -30,6 +30,7 @@ namespace smartALF.CustomUserControl
             FirstEllipse.Stroke = color;
             SecondEllipse.Stroke = color;
             Line.Stroke = color;
+            PegelLabel.Content = text;
         }
 
         /// <summary>
