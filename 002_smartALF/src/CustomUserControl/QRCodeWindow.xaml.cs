@@ -129,6 +129,8 @@ namespace smartALF.CustomUserControl
 
                 if(days == null)
                 {
+                    QRCodeCheckBox.IsChecked = false;
+                    QRCodeCheckBoxClick(sender, e);
                     return;
                 }
                 // An expired permanent address is replaced by a new one valid for validForDays,
