@@ -149,11 +149,18 @@ namespace smartALF.CustomUserControl.SettingsPages
                     // IsValidImage guarantees exactly one entry, so index 0 is the only file.
                     string file = filenames[0];
 
-                    fileOptions.Visibility = System.Windows.Visibility.Hidden;
-                    this.currentImage.Source = new BitmapImage(new Uri(file));
-                    currentImage.Visibility = System.Windows.Visibility.Visible;
+                    try
+                    {
+                        fileOptions.Visibility = System.Windows.Visibility.Hidden;
+                        this.currentImage.Source = new BitmapImage(new Uri(file));
+                        currentImage.Visibility = System.Windows.Visibility.Visible;
 
-                    this._filename = file;
+                        this._filename = file;
+                    }
+                    catch (Exception caught)
+                    {
+                        SmartAlfExtensions.HandleLocalError(this, caught, "while dropping image file for company logo");
+                    }
                 }
             }
         }
