@@ -94,9 +94,10 @@ namespace smartALF.Hardware
                 int oldLock, newLock, lockToRemove;
                 lock (_accessLock_lock)
                 {   // Begin a new lock
-                    // The wait above and this claim are not one critical region, so two waiting
-                    // callers can both see the lock as free and the later one overwrites
-                    // _currentLock; Unlock then only frees the last number taken.
+                    // If another caller claimed the lock after the wait above, this waits again
+                    // (releasing the monitor) before claiming, so only one caller holds _currentLock.
+                    while (_currentLock >= 0)
+                        Monitor.Wait(_accessLock_lock, 10);
                     _currentLock = _nextLock;
                     // oldLock is set from the new lock number, so it is never negative here and
                     // the "else" logs below are not reached.
@@ -144,9 +145,22 @@ namespace smartALF.Hardware
                         ALFLogger.Log($"PlayLock.Lock: Unlocking old CalvaNor lock no. {lockToRemove} failed with error: {any_ex.FullMessage_ForLog()}");
                     }
                 }
-                // If BeginLock throws, _currentLock stays set to newLock and no soundcard lock is
-                // stored; every later Lock call then waits until someone unlocks that number.
-                int new_soundcardLock = SoundcardWrapper.BeginLock();
+                // If BeginLock throws, _currentLock is released again so that later Lock calls
+                // do not wait for a number no caller received.
+                int new_soundcardLock;
+                try
+                {
+                    new_soundcardLock = SoundcardWrapper.BeginLock();
+                }
+                catch
+                {
+                    lock (_accessLock_lock)
+                    {
+                        if (_currentLock == newLock)
+                            _currentLock = -1;
+                    }
+                    throw;
+                }
                 lock (_accessLock_CalvaNor)
                 {   // It is necessary to get again the _currentLock in this critical region!
                     _lock_CalvaNor = new_soundcardLock;
