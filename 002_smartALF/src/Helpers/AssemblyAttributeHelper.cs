@@ -569,6 +569,10 @@ namespace smartALF.Helpers
                         }
                     }
                 }
+                // The assembly version is not returned as a custom attribute, so it is read from the assembly name.
+                var assemblyVersion = assembly.GetName().Version;
+                if (assemblyVersion != null && !attributeValues.ContainsKey(typeof(AssemblyVersionAttribute)))
+                    attributeValues.Add(typeof(AssemblyVersionAttribute), assemblyVersion.ToString());
                 AttributeValues = new ReadOnlyDictionary<Type, string>(attributeValues);
                 // A dynamic assembly has no location on disk, so a readable placeholder is stored
                 // there instead.
