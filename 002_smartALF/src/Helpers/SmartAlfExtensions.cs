@@ -929,7 +929,7 @@ namespace smartALF.Helpers
 
 				bool value_is_default = IsEqual(value, default(T));
 
-				if (value_is_default && numberOfElements > 0)
+				if (value_is_default && numberOfElements > 0 && array != null)
 				{
 					// Initialize only resets value-type elements of the source array and leaves
 					// its contents as they were, so new slots stay default(T) because the new
