@@ -54,11 +54,11 @@ public partial class SprachaudiometriePage : Page
         FillBlueDropDownMenu(StoergeraeuschDropDownMenuStepOne, _pegelList);
         FillBlueDropDownMenu(VertaeubungBarDropDownMenuStepOne, _pegelList);
 
-        // Step two combo boxes share the step one item collections, separators included, so
+        // Step two combo boxes are filled from the same lists as step one, separators included, so
         // indexes line up between steps.
-        SpracheDropDownMenuStepTwo.ItemsSource = SpracheDropDownMenuStepOne.Items;
-        StoergeraeuschDropDownMenuStepTwo.ItemsSource = StoergeraeuschDropDownMenuStepOne.Items;
-        VertaeubungBarDropDownMenuStepTwo.ItemsSource = VertaeubungBarDropDownMenuStepOne.Items;
+        FillBlueDropDownMenu(SpracheDropDownMenuStepTwo, _pegelList);
+        FillBlueDropDownMenu(StoergeraeuschDropDownMenuStepTwo, _pegelList);
+        FillBlueDropDownMenu(VertaeubungBarDropDownMenuStepTwo, _pegelList);
 
         // Default selection: HV mode and left ear.
         HvButton.IsChecked = true;
@@ -186,8 +186,8 @@ public partial class SprachaudiometriePage : Page
     }
 
     /// <summary>
-    /// Copies step one selections by index; this works because both steps share the same item
-    /// collections.
+    /// Copies step one selections by index; this works because both steps are filled from the
+    /// same lists in the same layout.
     /// </summary>
     private void StartButton_Click(object sender, RoutedEventArgs e)
     {
