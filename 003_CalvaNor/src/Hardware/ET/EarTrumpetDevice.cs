@@ -2113,7 +2113,7 @@ namespace CalvaNor.Hardware.ET
 							new Action<AudioDeviceSession>(ResetSessionMute),
 							new object[] { session },
 							TIME_OFFSET_FOR_RESET,
-							10000 * SoundcardNumber + 100 * sessionNumber + 1);
+							10000 * SoundcardNumber + 100 * sessionNumber);
 				}
 			}
 			catch (Exception ex)
