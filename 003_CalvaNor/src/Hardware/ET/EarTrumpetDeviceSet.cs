@@ -442,6 +442,8 @@ namespace CalvaNor.Hardware.ET
 				// unknown entry in place 1 leaves the first device unset and the next one becomes
 				// second.
 				int pos = 1;
+				this._firstDevice = null;
+				this._secondDevice = null;
 
 				List<EarTrumpetDevice> selectedEarTrumpetDevices = new List<EarTrumpetDevice>();
 				bool result;
@@ -533,7 +535,8 @@ namespace CalvaNor.Hardware.ET
 					_windowsDeviceChangedHandler = new System.EventHandler<DefaultDeviceChange_EventArgs>(WindowsStandardDeviceChanged);
 				}//if (windowsDeviceChangedHandler == null)
 				// The handler is created once and reused so ResetWindowsStandardDevice can remove
-				// it; each call subscribes it again.
+				// it; each call leaves it subscribed exactly once.
+				_manager.DefaultChanged -= _windowsDeviceChangedHandler;
 				_manager.DefaultChanged += _windowsDeviceChangedHandler;
 				return result;
 			}//try
@@ -810,7 +813,7 @@ namespace CalvaNor.Hardware.ET
 				}//switch (this._primaryDeviceNumber)
 
 				// Among the candidates, the one most recently stored as Windows default wins; the
-				// stored list is kept in first-seen order, so it is read back to front.
+				// stored list is kept in last-seen order, so it is read back to front.
 				if (candidateDevices.HasElements())
 				{//prefer the candidate that has been the windows standard device most recently
 					if (_windows_standard_device_ids == null)
@@ -1044,8 +1047,9 @@ namespace CalvaNor.Hardware.ET
 					_windows_standard_device_ids = new List<string>();
 				}//if (this._windows_standard_device_ids == null)
 
-				// Ids stay unique and keep the order in which they were first seen; the whole list
+				// Ids stay unique and are ordered by when they were last seen; the whole list
 				// is saved as one newline-separated text.
+				_windows_standard_device_ids.Remove(strId);
 				if (!_windows_standard_device_ids.Contains(strId))
 				{
 					_windows_standard_device_ids.Add(strId);
