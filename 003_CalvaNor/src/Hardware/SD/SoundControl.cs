@@ -353,7 +353,7 @@ namespace CalvaNor.Hardware.SD
 
                 changes.Add(new FailedChange<UInt32>(TypeOfChange, Enm_DeviceType.Soundcard, soundcardStandardName,
                     Enm_SubDeviceType.SoundLine, ParentSoundLine.DescribeShort(), Enm_PartDeviceTyp.SoundControl, DescribeShort(),
-                    volumeInMixerScale_Old, volumeInMixerScale_New, ChangeHelper.GetChangeError_ForUI(ex), Limits.Minimum, Limits.Maximum, volumeSource,
+                    volumeInMixerScale_Old, volumeInMixerScale_New, ChangeHelper.GetChangeError_ForUI(ex), _limits?.Minimum ?? _min, _limits?.Maximum ?? _max, volumeSource,
                     ChangeHelper.GetChange(resetChange_And_Wert)));
             }
         }
