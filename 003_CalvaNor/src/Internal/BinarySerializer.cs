@@ -443,7 +443,7 @@ namespace CalvaNor.Internal
 				{
 					// Decimal is read from a 16-byte window in the layout
 					// BinaryWriter.Write(decimal) produces.
-					BinaryReader br = new BinaryReader(new MemoryStream(binaryData, index, fieldData.FieldLengthBytes));
+					BinaryReader br = new BinaryReader(new MemoryStream(binaryData, index, sizeof(decimal)));
 					return br.ReadDecimal();
 				}
 				else if (elemenType == typeof(float))
@@ -495,7 +495,7 @@ namespace CalvaNor.Internal
 						else if (fieldData.BytesPerChar == 2)
 						{
 							Int16 i16 = BitConverter.ToInt16(binaryData, index + (2 * strIndex));
-							c = Convert.ToChar(i16);
+							c = unchecked((Char)i16);
 						}
 						else if (fieldData.BytesPerChar == 4)
 						{
@@ -551,8 +551,9 @@ namespace CalvaNor.Internal
 				{
 					// A nested object is read from a copy of exactly its own byte range, so its
 					// fields start at offset 0.
-					byte[] byteMenge = binaryData.GetRange(index, fieldData.FieldLengthBytes);
-					Object childObj = LoadObjectFromBinaryData(byteMenge, fieldData.Field.FieldType);
+					Int32 childLengthBytes = forArrayElement ? fieldData.FieldLengthBytes / fieldData.Length : fieldData.FieldLengthBytes;
+					byte[] byteMenge = binaryData.GetRange(index, childLengthBytes);
+					Object childObj = LoadObjectFromBinaryData(byteMenge, elemenType);
 					return childObj;
 				}
 			}
@@ -712,9 +713,9 @@ namespace CalvaNor.Internal
 						}
 						else if (fieldData.BytesPerChar == 2)
 						{
-							// Convert.ToInt16 throws for chars above 32767, even though a 2-byte
-							// slot could hold them.
-							Int16 i16 = Convert.ToInt16(zeichen);
+							// The char is stored as its 16-bit code unit, so every char value
+							// fits the 2-byte slot.
+							Int16 i16 = unchecked((Int16)zeichen);
 							byte[] b16 = BitConverter.GetBytes(i16);
 							int anf = 2 * zeichenIndex;
 							ergebnis[anf + 0] = b16[0];
@@ -765,7 +766,7 @@ namespace CalvaNor.Internal
 				{
 					// A nested object is written with its own layout; its size must match the
 					// total computed in FieldData for later fields to line up.
-					byte[] childObj = ObjectToBinaryData(obj, fieldData.Field.FieldType);
+					byte[] childObj = ObjectToBinaryData(obj, elemenType);
 					return childObj;
 				}
 			}
@@ -898,7 +899,7 @@ namespace CalvaNor.Internal
 						 currentType = currentType.BaseType)
 					{
 						// Hier traten plötzlich Fehler auf, dass Felder aus Basisklassen fehlten
-						fields.AddRange(currentType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetField));
+						fields.AddRange(currentType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetField | BindingFlags.DeclaredOnly));
 					}
 					BinarySerializer._fields.Add(type, fields.ToArray());
 				}
