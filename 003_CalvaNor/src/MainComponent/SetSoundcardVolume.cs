@@ -90,8 +90,8 @@ namespace CalvaNor.MainComponent
         /// </summary>
         public void Start()
         {
-            // Any failure below marks this instance FAILED and is rethrown wrapped, so a request
-            // cannot be retried after a failed start.
+            // Any failure below, except a duplicate start, marks this instance FAILED and is
+            // rethrown wrapped, so a request cannot be retried after a failed start.
             try
             {
                 // so asynchroner Aufruf ggf mitbekommen kann, ob cancelled wurde
@@ -151,6 +151,8 @@ namespace CalvaNor.MainComponent
             {
                 var result      = exp.ToResult(Enm_SC_Result.UNKNOWN_SET_SOUNDCARD_VOLUME_ERROR);
 
+                // A duplicate start leaves the pending first run untouched.
+                if (!(exp is OperationExecutedTwiceException))
                 lock (_statusLock)
                 {
                     _status                     = Enm_VolumeSettingStatus.FAILED;
