@@ -209,6 +209,13 @@ namespace CalvaNor.Base
           }
         }
 
+        // The assembly version is kept only in the assembly metadata, so it is read from the name.
+        Version assemblyVersion = assembly.GetName().Version;
+        if (assemblyVersion != null && !attributValues.ContainsKey(typeof(AssemblyVersionAttribute)))
+        {
+          attributValues.Add(typeof(AssemblyVersionAttribute), assemblyVersion.ToString());
+        }
+
         AttributeValues = new ReadOnlyDictionary<Type, string>(attributValues);
         // Location throws for dynamic assemblies, hence the fixed placeholder text.
         File = assembly.IsDynamic ? "(No file path available for dynamic assemblies)" : assembly.Location;
