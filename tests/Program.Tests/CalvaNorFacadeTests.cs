@@ -113,6 +113,23 @@ namespace Program.Tests
             Assert.Equal(new object[] { Enm_InitStatus.Initialization_failed, -10f, false }, Run(ConfiguredCardAbsent));
         }
 
+        private static void ConfigurationWithoutACard()
+        {
+            var d = Devices(configure: false);
+            bool withoutCard = F.SetConfigurationManually_1_Soundcard(new SoundcardData[0], false, 0);
+            bool withCard = F.SetConfigurationManually_1_Soundcard(new[] { new SoundcardData(d[1].DisplayName, CardId) }, false, 0);
+            F.StartInit(Enm_InitVolume.Minimum);
+            F.WaitForInit();
+            F.InitStatus(out var status, out _, out _);
+            Result(withoutCard, withCard, status, d[1].IsMuted);
+        }
+
+        [Fact]
+        public void AConfigurationWithoutACard_IsRefused_AndALaterOneWithTheCardIsTaken()
+        {
+            Assert.Equal(new object[] { false, true, Enm_InitStatus.Initialized, true }, Run(ConfigurationWithoutACard));
+        }
+
         private static void SetVolume()
         {
             var d = Initialized();

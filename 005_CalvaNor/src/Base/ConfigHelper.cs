@@ -305,10 +305,8 @@ namespace CalvaNor.Base
 
                             _using_CalvaNors = false;
 
-                            // The flag is set before the list is checked below. If that check
-                            // throws, later calls still see the class as initialised and keep the
-                            // state loaded here.
-                            _initialisiert = true;
+                            // The flag is set only after the list has been checked below, so a
+                            // failed check leaves the class uninitialised.
 
 
 
@@ -354,6 +352,8 @@ namespace CalvaNor.Base
                                 throw;
                             }
 
+                            _initialisiert = true;
+
                             return true;
                         }
                         else if (cid_TwoSoundcards != null)     // is not NULL
@@ -362,6 +362,8 @@ namespace CalvaNor.Base
 
                             _anzahlSoundkarten = 2;
 
+                            _soundkarten_1.Clear();
+                            _soundkarten_2.Clear();
                             _soundkarten_1.AddRange(cid_TwoSoundcards.Value.Possible_First_Soundcards);
 
                             _soundkarten_2.AddRange(cid_TwoSoundcards.Value.Possible_Second_Soundcards);
@@ -372,10 +374,8 @@ namespace CalvaNor.Base
 
                             _using_CalvaNors = false;
 
-                            // The flag is set before the checks on both lists. A missing list for
-                            // card 1 or card 2 throws, but the loaded state stays in place for
-                            // later calls.
-                            _initialisiert = true;
+                            // The flag is set only after both lists have been checked below, so a
+                            // failed check leaves the class uninitialised.
 
 
 
@@ -426,6 +426,8 @@ namespace CalvaNor.Base
                                 + "   " + data_1_Log + Environment.NewLine
                                 + "   " + data_2_Log + Environment.NewLine
                                 + "   " + debug_Log);
+
+                            _initialisiert = true;
 
                             return true;
                         }
@@ -486,6 +488,8 @@ namespace CalvaNor.Base
 
                         // Exactly one entry is added to each list, even when one-card operation is
                         // configured. This keeps index 0 valid for the checks and the log below.
+                        _soundkarten_1.Clear();
+                        _soundkarten_2.Clear();
                         _soundkarten_1.Add(new SoundcardData(
                                                 name: (string)keySoundcard.GetValue("SK_Soundcard1_Use", null),
                                                 id: new Guid(s1)
@@ -502,10 +506,8 @@ namespace CalvaNor.Base
 
                     _mitDebugLogging = (int)keySystem.GetValue("Debug_On", 0) != 0;
 
-                    // The flag is set before the registry values are checked. A failed check below
-                    // therefore throws only once, and later getters return the stored values
-                    // without loading them again.
-                    _initialisiert = true;
+                    // The flag is set only after the registry values have been checked, so a
+                    // failed check below is reported again on every later call.
 
 
 
@@ -565,6 +567,8 @@ namespace CalvaNor.Base
                     SCLogger.Log(
                     "ConfigHelper.Init finished - used configuration data of ACAM5:{0}   {1} - number of soundcards: {2}{0}   1st soundcard: \"{3}\" {4}{0}   2nd soundcard: \"{5}\" {6}{0}   {7}"
                         .FormatWith(Environment.NewLine, twoCardsLog, _anzahlSoundkarten, _soundkarten_1[0].Name, _soundkarten_1[0].Id, _soundkarten_2[0].Name, _soundkarten_2[0].Id, debugLog));
+
+                    _initialisiert = true;
 
                     return true;
 
