@@ -29,6 +29,7 @@ namespace CalvaNor.Base
         /// NextNumber then tries the number file on disk.
         /// </summary>
         private static int _nextNumber = -1;
+        private static readonly object _numberLock = new object();
         /// <summary>
         /// CleanUp runs at most once per process, on the first SaveDetails call. Files written
         /// after that are kept until the next process starts.
@@ -130,6 +131,7 @@ namespace CalvaNor.Base
         {
             get
             {
+                lock (_numberLock)
                 try
                 {
                     /* Try loading from file if not cached */
