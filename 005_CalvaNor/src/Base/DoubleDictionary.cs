@@ -501,7 +501,8 @@ namespace CalvaNor.Base
                 {
                     // Maps stored keys back through GetOriginalForKey, the reverse of the GetKey
                     // step applied on insert.
-                    return _dictData.Keys.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer1));
+                    lock (_lock)
+                        return _dictData.Keys.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer1)).ToList();
                 }
                 catch (Exception e)
                 {
@@ -518,7 +519,7 @@ namespace CalvaNor.Base
                 {
                     lock (_lock)
                         return _dictData.SelectMany(kvp1 => (kvp1.Value.Select(kvp => kvp.Key)))
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer2));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer2)).ToList();
                 }
                 catch (Exception e)
                 {
@@ -533,7 +534,8 @@ namespace CalvaNor.Base
             {
                 try
                 {
-                    return _dictData.SelectMany(kvp1 => (kvp1.Value.Select(kvp => kvp.Value)));
+                    lock (_lock)
+                        return _dictData.SelectMany(kvp1 => (kvp1.Value.Select(kvp => kvp.Value))).ToList();
                 }
                 catch (Exception e)
                 {
