@@ -308,8 +308,14 @@ namespace CalvaNor.Base
                             bool hasNextValue = false;
 
                             mainEnumerator = _dict._dictData.GetEnumerator();
+                            accessoryEnumerator1 = new Dictionary<TKey2, Dictionary<TKey3, Dictionary<TKey4, Dictionary<TKey5, TValue>>>>().GetEnumerator();
+                            accessoryEnumerator2 = new Dictionary<TKey3, Dictionary<TKey4, Dictionary<TKey5, TValue>>>().GetEnumerator();
+                            accessoryEnumerator3 = new Dictionary<TKey4, Dictionary<TKey5, TValue>>().GetEnumerator();
+                            accessoryEnumerator4 = new Dictionary<TKey5, TValue>().GetEnumerator();
 
-                            if (mainEnumerator.MoveNext())
+                            bool hasFirstEntry = mainEnumerator.MoveNext();
+
+                            if (hasFirstEntry)
                             {
                                 accessoryEnumerator1 = mainEnumerator.Current.Value.GetEnumerator();
 
@@ -334,8 +340,15 @@ namespace CalvaNor.Base
                                 }
                             }
 
-                            // If any level was empty on the first descent, all five enumerators go
-                            // back to default, so Current keeps returning NULL_VALUE.
+                            // An empty nested level on the first descent does not end the walk;
+                            // the later entries are tried by the regular advancing step.
+                            if (!hasNextValue && hasFirstEntry)
+                            {
+                                return MoveNext();
+                            }
+
+                            // If the outermost level was empty, all five enumerators go back to
+                            // default, so Current keeps returning NULL_VALUE.
                             if (!hasNextValue)
                             {
                                 mainEnumerator = NULL_MAIN_ENUMERATOR;
