@@ -413,13 +413,14 @@ namespace CalvaNor.Base
                         }
                         // Attention: This can only be done while "enumerating (foreach)" - doing this
                         // while the queue might be enqueued/dequeued will cause an exception.
+                        var notYetMatched = new List<TElement>( this._foundElements );
                         foreach( var kvp in this.Queue._data )
                         {
                             if( kvp.Value.Count > 0 )
                             {
                                 foreach( var itm in kvp.Value )
                                 {
-                                    if( this._foundElements.Contains( itm ) == false )
+                                    if( notYetMatched.Remove( itm ) == false )
                                     {
                                         this._current = itm;
                                         this._foundElements.Add( itm );
