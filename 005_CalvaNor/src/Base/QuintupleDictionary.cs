@@ -405,7 +405,7 @@ namespace CalvaNor.Base
 					{
 						// Keys are stored in the form GetKey produced, so they are mapped back
 						// with the level's comparer before they are returned.
-						return this._dictData.Keys.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer1));
+						return this._dictData.Keys.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer1)).ToList();
 					}
 				}
 				catch (Exception ex)
@@ -430,7 +430,8 @@ namespace CalvaNor.Base
 						return this._dictData
 							.SelectMany(kvp1 => kvp1.Value)
 							.Select(kvp => kvp.Key)
-							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer2));
+							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer2))
+							.ToList();
 					}
 				}
 				catch (Exception ex)
@@ -452,7 +453,8 @@ namespace CalvaNor.Base
 							.SelectMany(kvp1 => kvp1.Value)
 							.SelectMany(kvp2 => kvp2.Value)
 							.Select(kvp => kvp.Key)
-							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer3));
+							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer3))
+							.ToList();
 					}
 				}
 				catch (Exception ex)
@@ -475,7 +477,8 @@ namespace CalvaNor.Base
 							.SelectMany(kvp2 => kvp2.Value)
 							.SelectMany(kvp3 => kvp3.Value)
 							.Select(kvp => kvp.Key)
-							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer4));
+							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer4))
+							.ToList();
 					}
 				}
 				catch (Exception ex)
@@ -499,7 +502,8 @@ namespace CalvaNor.Base
 							.SelectMany(kvp3 => kvp3.Value)
 							.SelectMany(kvp4 => kvp4.Value)
 							.Select(kvp => kvp.Key)
-							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer5));
+							.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, this._comparer5))
+							.ToList();
 					}
 				}
 				catch (Exception ex)
@@ -523,7 +527,8 @@ namespace CalvaNor.Base
 							.SelectMany(kvp2 => kvp2.Value)
 							.SelectMany(kvp3 => kvp3.Value)
 							.SelectMany(kvp4 => kvp4.Value)
-							.Select(kvp => kvp.Value);
+							.Select(kvp => kvp.Value)
+							.ToList();
 					}
 				}
 				catch (Exception ex)
