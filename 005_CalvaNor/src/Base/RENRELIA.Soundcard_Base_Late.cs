@@ -420,7 +420,7 @@ namespace CalvaNor.Base
                         // GetOriginalForKey turns each stored key back, using the comparer for
                         // that level, into the form it had before GetKey.
                         return _dictData.Keys
-                        .Select<TKey1, TKey1>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey1>(k, _comparer1));
+                        .Select<TKey1, TKey1>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey1>(k, _comparer1)).ToList();
                     }
                 }
                 catch(Exception e)
@@ -443,7 +443,7 @@ namespace CalvaNor.Base
                         return _dictData
                         .SelectMany(kvp => kvp.Value)
                         .Select(kvp => kvp.Key)
-                        .Select<TKey2, TKey2>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey2>(k, _comparer2));
+                        .Select<TKey2, TKey2>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey2>(k, _comparer2)).ToList();
 
                     }
                 }
@@ -465,7 +465,7 @@ namespace CalvaNor.Base
                         return _dictData
                         .SelectMany(kvp => kvp.Value.SelectMany(kvp1 => kvp1.Value))
                         .Select(kvp => kvp.Key)
-                        .Select<TKey3, TKey3>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey3>(k, _comparer3));
+                        .Select<TKey3, TKey3>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey3>(k, _comparer3)).ToList();
                     }
                 }
                 catch(Exception e)
@@ -487,7 +487,7 @@ namespace CalvaNor.Base
                         .SelectMany(kvp1 => kvp1.Value
                             .SelectMany(kvp2 => kvp2.Value
                             .SelectMany(kvp3 => kvp3.Value.Select(kvp => kvp.Key))))
-                        .Select<TKey4, TKey4>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey4>(k, _comparer4));
+                        .Select<TKey4, TKey4>(k => MultipleDictionary_ComparerHelper.GetOriginalForKey<TKey4>(k, _comparer4)).ToList();
                     }
                 }
                 catch(Exception e)
@@ -509,7 +509,7 @@ namespace CalvaNor.Base
                         return _dictData
                         .SelectMany(kvp1 => kvp1.Value
                             .SelectMany(kvp2 => kvp2.Value
-                            .SelectMany(kvp3 => kvp3.Value.Select(kvp => kvp.Value))));
+                            .SelectMany(kvp3 => kvp3.Value.Select(kvp => kvp.Value)))).ToList();
                     }
                 }
                 catch(Exception e)
