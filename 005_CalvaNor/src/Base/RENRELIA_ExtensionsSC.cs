@@ -395,7 +395,12 @@ namespace CalvaNor.Base
                     return ((TimeSpan)number).Ticks;
 
                 else if (number is Guid)
-                    return long.Parse(((Guid)number).ToString("N", CultureInfo.InvariantCulture), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                {
+                    var hex = ((Guid)number).ToString("N", CultureInfo.InvariantCulture);
+
+                    return ulong.Parse(hex.Substring(0, 16), NumberStyles.HexNumber, CultureInfo.InvariantCulture) * Math.Pow(2, 64)
+                        + ulong.Parse(hex.Substring(16), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                }
 
                 else if (number is IConvertible)
                     return (double)Convert.ChangeType(number, typeof(double), CultureInfo.InvariantCulture);
