@@ -184,8 +184,7 @@ namespace CalvaNor.Base {
         }
 
         /// <summary>
-        /// An absent key throws KeyNotFoundException through the typed indexer instead of returning
-        /// null; a key of the wrong type throws a wrapped Exception.
+        /// An absent key returns null; a key of the wrong type throws a wrapped Exception.
         /// </summary>
         object IDictionary.this[object key] {
             get {
@@ -196,7 +195,8 @@ namespace CalvaNor.Base {
                 catch (Exception exc) {
                     throw new Exception("Error while converting key ({0} [{1}]) in Typ {2}: ".FormatWith(new object[] { key.ToNullOrTypeName(), key.ToNullOrString(), typeof(TKey) }), exc);
                 }
-                return this[readable_key];
+                TValue value;
+                return TryGetValue(readable_key, out value) ? (object)value : null;
             }
             set {
                 throw new NotSupportedException("ReadOnlyDictionary-as-IDictionary.set_Index: As this dictionary is readonly, this set method is not supported.");
