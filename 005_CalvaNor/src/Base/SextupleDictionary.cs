@@ -674,7 +674,8 @@ namespace CalvaNor.Base
                 {
                     lock (_lock)
                         return _dictData.Keys
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer1));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer1))
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
@@ -698,7 +699,8 @@ namespace CalvaNor.Base
                         return _dictData
                             .SelectMany(kvp1 => kvp1.Value)
                             .Select(kvp => kvp.Key)
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer2));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer2))
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
@@ -718,7 +720,8 @@ namespace CalvaNor.Base
                             .SelectMany(kvp1 => kvp1.Value)
                             .SelectMany(kvp2 => kvp2.Value)
                             .Select(kvp => kvp.Key)
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer3));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer3))
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
@@ -739,7 +742,8 @@ namespace CalvaNor.Base
                             .SelectMany(kvp2 => kvp2.Value)
                             .SelectMany(kvp3 => kvp3.Value)
                             .Select(kvp => kvp.Key)
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer4));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer4))
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
@@ -761,7 +765,8 @@ namespace CalvaNor.Base
                             .SelectMany(kvp3 => kvp3.Value)
                             .SelectMany(kvp4 => kvp4.Value)
                             .Select(kvp => kvp.Key)
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer5));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer5))
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
@@ -784,7 +789,8 @@ namespace CalvaNor.Base
                             .SelectMany(kvp4 => kvp4.Value)
                             .SelectMany(kvp5 => kvp5.Value)
                             .Select(kvp => kvp.Key)
-                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer6));
+                            .Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer6))
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
@@ -809,7 +815,8 @@ namespace CalvaNor.Base
                             .SelectMany(kvp3 => kvp3.Value)
                             .SelectMany(kvp4 => kvp4.Value)
                             .SelectMany(kvp5 => kvp5.Value)
-                            .Select(kvp => kvp.Value);
+                            .Select(kvp => kvp.Value)
+                            .ToList();
                 }
                 catch (Exception ex)
                 {
