@@ -194,7 +194,7 @@ namespace CalvaNor.Base {
         #region Collection Members
 
         public bool IsReadOnly {
-            get { return true; }
+            get { return false; }
         }
 
         public bool IsFixedSize {
