@@ -136,10 +136,14 @@ namespace CalvaNor.Base
 
                     if (ex.IsOfType_OrHasInnerExOfType<ExceptionWithSCResult>())
                     {
-                        // The match may come from an inner exception while the cast applies to ex
-                        // itself. If only an inner exception has this type, the cast gives null
-                        // and the catch below returns Exception.
-                        return (ex as ExceptionWithSCResult).Result;
+                        // The match may come from an inner exception, so the chain is walked to
+                        // the first exception of this type.
+                        Exception current = ex;
+                        while (current != null && !(current is ExceptionWithSCResult))
+                        {
+                            current = current.InnerException;
+                        }
+                        return (current as ExceptionWithSCResult).Result;
                     }
 
                     if (ex.IsOfType_OrHasInnerExOfType<NotImplementedException>())
