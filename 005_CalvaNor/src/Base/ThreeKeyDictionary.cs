@@ -281,24 +281,31 @@ namespace CalvaNor.Base
                     lock (_dict._lock)
                     {
                         TestIfInvalid();
-                        // First call: open every level and step each one once. The walk only
-                        // counts as started if all three levels yield an element.
+                        // First call: open every level and step through them, skipping empty
+                        // dictionaries. The walk only counts as started if all three levels
+                        // yield an element.
                         if (CollectionsHelper.IsDefault(_mainEnumerator))
                         {
                             var success = false;
                             _mainEnumerator = _dict._dictData.GetEnumerator();
-                            if (_mainEnumerator.MoveNext())
+                            while (_mainEnumerator.MoveNext())
                             {
                                 _accessoryEnumerator1 = _mainEnumerator.Current.Value.GetEnumerator();
-                                if (_accessoryEnumerator1.MoveNext())
+                                while (_accessoryEnumerator1.MoveNext())
                                 {
                                     _accessoryEnumerator2 = _accessoryEnumerator1.Current.Value.GetEnumerator();
                                     if (_accessoryEnumerator2.MoveNext())
+                                    {
                                         success = true;
+                                        break;
+                                    }
                                 }
+
+                                if (success)
+                                    break;
                             }
 
-                            // If any level came up empty, everything returns to the not-started
+                            // If no element was found, everything returns to the not-started
                             // state. A later MoveNext then retries from the top instead of working
                             // with half-initialised enumerators.
                             if (success == false)
