@@ -95,7 +95,7 @@ namespace CalvaNor.Base
                     // This increment is not done under a lock. Numbers are only used in Describe.
                     Nummer = _nächsteNummer++;
 
-                    // Only delayed calls are registered in the list and can be cancelled. With a
+                    // Only delayed or repeated calls are registered in the list and can be cancelled. With a
                     // zero or negative wait, the delegate starts at once on a thread-pool thread,
                     // and the token has no effect.
                     if (startWartezeit > TimeSpan.Zero)
@@ -143,6 +143,16 @@ namespace CalvaNor.Base
                     {
                         Action invoke = InvokeAsync;
                         invoke.BeginInvoke(null, null);
+
+                        if (_wiederholungsAbstand != null)
+                        {
+                            _wurdeBereitsAufgerufen = true;
+                            lock (_instanzenLock) _instanzen.Add(this);
+                            _timer = new System.Timers.Timer(_wiederholungsAbstand.Value.TotalMilliseconds);
+                            _timer.AutoReset = true;
+                            _timer.Elapsed += _timer_Elapsed;
+                            _timer.Enabled = true;
+                        }
                     }
                 }
                 catch (Exception ex)
