@@ -413,7 +413,7 @@ namespace CalvaNor.Base
                     // Stored keys are passed back through GetOriginalForKey with the matching
                     // comparer. Callers then see keys in the form they supplied, not the form
                     // GetKey stored.
-                    return _dictData.Keys.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer1));
+                    return _dictData.Keys.Select(k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer1)).ToList();
                 }
         }
                 catch (Exception e)
@@ -436,7 +436,7 @@ namespace CalvaNor.Base
                     // each key1 under which it is stored.
                     return
                             _dictData.SelectMany(kvp1 => kvp1.Value.Select(kvp => kvp.Key)).Select(
-                            k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer2));
+                            k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer2)).ToList();
                 }
         } 
                 catch (Exception e)
@@ -456,11 +456,14 @@ namespace CalvaNor.Base
             {
                 try
                 {
+                    lock (_lock)
+                    {
                     // Keys3 likewise repeats a key3 once for each (key1, key2) branch that holds
                     // it.
                     return
                         _dictData.SelectMany(kvp1 => kvp1.Value.SelectMany(kvp2 => kvp2.Value.Select(kvp => kvp.Key))).Select(
-                        k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer3));
+                        k => MultipleDictionary_ComparerHelper.GetOriginalForKey(k, _comparer3)).ToList();
+                    }
                 }
                 catch (Exception e)
                 {
@@ -484,7 +487,7 @@ namespace CalvaNor.Base
                         // enumerator walks.
                         return
                             _dictData.SelectMany(
-                                kvp1 => kvp1.Value.SelectMany(kvp2 => kvp2.Value.Select(kvp => kvp.Value)));
+                                kvp1 => kvp1.Value.SelectMany(kvp2 => kvp2.Value.Select(kvp => kvp.Value))).ToList();
                     }
                 }
                 catch (Exception e)
