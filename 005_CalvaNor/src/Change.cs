@@ -8,6 +8,15 @@ using System.Text;
 namespace CalvaNor
 {
     /// <summary>
+    /// Holds the change number counter shared by all volume types of <see cref="Change{TVolume}"/>.
+    /// </summary>
+    internal static class ChangeNumberSource
+    {
+        internal static readonly object Lock = new object();
+        internal static int NextNumber = 1;
+    }
+
+    /// <summary>
     /// This class is the generic base for a change.
     /// </summary>
     /// <typeparam name="TVolume">The datatype used for describing the volume.</typeparam>
@@ -15,14 +24,10 @@ namespace CalvaNor
     public abstract class Change<TVolume> : IChange
     {   
         /// <summary>
-        /// The numbers assigned to the various changes.
-        /// </summary>
-        private static int _nextNumber = 1;
-        /// <summary>
-        /// Guards _nextNumber. Constructors on different threads would otherwise read and increment
+        /// Guards the shared change number counter. Constructors on different threads would otherwise read and increment
         /// it at the same time and could hand out duplicate numbers.
         /// </summary>
-        private static readonly object _nextNumberLock = new object();
+        private static readonly object _nextNumberLock = ChangeNumberSource.Lock;
         /// <summary>
         /// The type of the change.
         /// </summary>
@@ -182,8 +187,8 @@ namespace CalvaNor
             // deserialization.
             lock (_nextNumberLock)
             {
-                this.Number = _nextNumber;
-                _nextNumber++;
+                this.Number = ChangeNumberSource.NextNumber;
+                ChangeNumberSource.NextNumber++;
             }
             this.Minimum = minimum;
             this.Maximum = maximum;
