@@ -371,7 +371,7 @@ namespace CalvaNor.Hardware
                     return FIRST_MORE_IMPORTANT_RESULT;
 
                 if ( first.TypeOfChange_.IsMoreImportantThan_or_AsImportantAs( second.TypeOfChange_ ) )
-                    return FIRST_MORE_IMPORTANT_RESULT;
+                    return second.TypeOfChange_.IsMoreImportantThan_or_AsImportantAs( first.TypeOfChange_ ) ? 0 : FIRST_MORE_IMPORTANT_RESULT;
                 else
                     return SECOND_MORE_IMPORTANT_RESULT;
             }
