@@ -1267,11 +1267,11 @@ namespace smartALF.Hardware
 
                     // The two dummy frequencies are allowed even though they are not real
                     // frequencies.
-                    while (unsupportedFrequencies.Contains(30000))  // not for DUMMY_FREQUENCY__ALL_FREQUENCY_NOISE
+                    while (unsupportedFrequencies.Contains(DUMMY_FREQUENCY__ALL_FREQUENCY_NOISE))
                     {
                         unsupportedFrequencies.Remove(DUMMY_FREQUENCY__ALL_FREQUENCY_NOISE);
                     }
-                    while (unsupportedFrequencies.Contains(31000))  // not for DUMMY_FREQUENCY__REVOLOUD
+                    while (unsupportedFrequencies.Contains(DUMMY_FREQUENCY__REVOLOUD))
                     {
                         unsupportedFrequencies.Remove(DUMMY_FREQUENCY__REVOLOUD);
                     }
