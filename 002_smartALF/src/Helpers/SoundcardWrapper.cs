@@ -70,16 +70,10 @@ namespace smartALF.Helpers
                         list.Add(soundcard);
                     }
 
-                    // This array is built but never passed on; the façade receives list, whose
-                    // elements are the same SoundcardData instances stored in
-                    // _searches_and_soundcards, which GetSelectedSearch matches against.
-                    SoundcardData[] selectableSoundcards = successfulSearches_forSoundcard.Select(
-                        search => new SoundcardData(search.Soundcard_FriendlyName, search.Soundcard_RendererID))
-                        .ToArray();
-                        
                     // Passes every candidate card so the façade can choose among them;
-                    // GetSelectedSearch later asks which one it chose. A false return counts as
-                    // failure here.
+                    // GetSelectedSearch later asks which one it chose, matching the same
+                    // SoundcardData instances stored in _searches_and_soundcards. A false return
+                    // counts as failure here.
                     bool configureResult = SoundcardFaçade_DotNet.SetConfigurationManually_1_Soundcard(list.ToArray(), false, 0);
                     if(configureResult == false)
                         throw new Exception("Unknown error while configuring - configure method returned FALSE.");
