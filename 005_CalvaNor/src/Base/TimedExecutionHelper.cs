@@ -16,9 +16,8 @@ namespace CalvaNor.Base
         public static void ExecuteOnce_InXSeconds(Delegate del, object[] parameters,
             TimeSpan waittime, int? cancelCalls_withSameToken = null)
         {
-            // The instance keeps itself alive through the timer and the _instanzen list, so the
-            // local variable is never used.
-            TimerCall call = new TimerCall(waittime, del, parameters, null, cancelCalls_withSameToken);
+            // The instance keeps itself alive through the timer and the _instanzen list.
+            new TimerCall(waittime, del, parameters, null, cancelCalls_withSameToken);
         }
 
         public static void ExecuteRepeatedly_InXSeconds(Delegate del, object[] parameters,
@@ -26,7 +25,7 @@ namespace CalvaNor.Base
         {
             // Repetition only stops when the call is closed. This call has no cancel token, so
             // CancelAll_WithToken_InRange cannot reach it.
-            TimerCall firstcall = new TimerCall(startWaittime, del, parameters, distanceBetweenRepetitions, null);
+            new TimerCall(startWaittime, del, parameters, distanceBetweenRepetitions, null);
         }
 
         /* If there is an unexecuted call with a token (!= null), then any new
