@@ -1,4 +1,4 @@
-// Example of 006 SignalRServerClient: a device joins the live-view server (SOLBEVO_CONNECT_URL,
+// Example of SignalRServerClient: a device joins the live-view server (SOLBEVO_CONNECT_URL,
 // e.g. the stand-in stubs/LiveViewServer), pushes a frequency and a title, uploads a logo and a
 // report, generates the master URL, gets a customer's scale click from a browser and disconnects.
 using System;

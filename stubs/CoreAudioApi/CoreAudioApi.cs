@@ -1,5 +1,5 @@
 // Stand-in for the CoreAudioApi library (Windows Core Audio: device enumerator, endpoint volume,
-// audio sessions) as 003_CalvaNor's Hardware/MM files use it. Each class hands on to the same
+// audio sessions) as CalvaNor's Hardware/MM files use it. Each class hands on to the same
 // class of NAudio 1.10.0 (NAudio.CoreAudioApi), which does this work on Windows.
 using System;
 using NA = NAudio.CoreAudioApi;

@@ -1,4 +1,4 @@
-// Stand-in for the EarTrumpet audio data model (EarTrumpet.DataModel.Audio) that 003_CalvaNor uses:
+// Stand-in for the EarTrumpet audio data model (EarTrumpet.DataModel.Audio) that CalvaNor uses:
 // the interfaces of a device manager, a playback device and an audio session. The Windows audio
 // devices behind them are kept in memory by the classes in WindowsAudioInternal.cs.
 using System;

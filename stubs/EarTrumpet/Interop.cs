@@ -1,5 +1,5 @@
 // Stand-in for EarTrumpet.Interop (Kernel32) and EarTrumpet.Interop.MMDeviceAPI
-// (IAudioEndpointVolume, the endpoint volume of a Windows audio device) as 003_CalvaNor uses them.
+// (IAudioEndpointVolume, the endpoint volume of a Windows audio device) as CalvaNor uses them.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,4 +1,4 @@
-// Stand-in for EarTrumpet.DataModel.WindowsAudio as 003_CalvaNor uses it: the factory that hands
+// Stand-in for EarTrumpet.DataModel.WindowsAudio as CalvaNor uses it: the factory that hands
 // out the device manager of a kind, and the notification of a new Windows default device with the
 // origin of the change.
 using System;

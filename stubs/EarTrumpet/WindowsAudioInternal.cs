@@ -1,4 +1,4 @@
-// Stand-in for EarTrumpet.DataModel.WindowsAudio.Internal as 003_CalvaNor uses it. Behind the
+// Stand-in for EarTrumpet.DataModel.WindowsAudio.Internal as CalvaNor uses it. Behind the
 // real classes are the Windows audio devices; here they are kept in memory: a manager per device
 // kind with its devices and default device, devices with a master volume in dB over a range, mute,
 // channel levels and sessions, and the static events for created and deleted devices and sessions.

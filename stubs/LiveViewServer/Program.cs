@@ -1,4 +1,4 @@
-// Stand-in for the live-view server that SignalRClient (006) talks to: the SignalR hub "/liveView",
+// Stand-in for the live-view server that SignalRClient (SignalRServerClient) talks to: the SignalR hub "/liveView",
 // the upload API "/api/upload/..." (logo, pdf, generate, revoke, deviceNotInDatabase), the files
 // of each view under /{device}/{snr}/{hash}/ and the signed master URL. Loopback only.
 // Start: dotnet LiveViewServer.dll PORT   (listens on http://127.0.0.1:PORT)

@@ -1,4 +1,4 @@
-// Stand-in for SharpDX.DirectSound (the DirectSound device list of Windows) as 003_CalvaNor's
+// Stand-in for SharpDX.DirectSound (the DirectSound device list of Windows) as CalvaNor's
 // Hardware/SD files use it. DirectSound does not exist here: GetDevices lists no device, so the
 // winmm/DirectSound path of DeviceHelper finds no sound card. BufferFlags carries the DSBCAPS
 // values of the Windows headers.

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native Revoloud loudness library (revoloud.dll), called through
- * 001_RevoloudWrapper/src/RevoLoud.cs (cdecl). Built with gcc into librevoloud.so; Mono maps
+ * RevoloudWrapper/src/RevoLoud.cs (cdecl). Built with gcc into librevoloud.so; Mono maps
  * "revoloud.dll" onto it through RevoloudWrapper.dll.config. Its own simple rules, not the
  * vendor's algorithm.
  *
