@@ -870,9 +870,9 @@ namespace smartALF.ALFSteps
                 return;
             }
             // The index is mirrored into the overlay box, so both views show the same audiobook.
-            var soundCardNr = (sender as System.Windows.Controls.ComboBox).SelectedIndex;
+            var selectedIndex = (sender as System.Windows.Controls.ComboBox).SelectedIndex;
             MainScreen._overlay._alfStepTwoOverlay.AudiobookComboboxUpdate = true; //If not being set, a circular update loop will take place
-            MainScreen._overlay._alfStepTwoOverlay.AudiobookComboBox.SelectedIndex = soundCardNr; //https://stackoverflow.com/questions/1488907/wpf-combobox-selectionchanged-fires-twice
+            MainScreen._overlay._alfStepTwoOverlay.AudiobookComboBox.SelectedIndex = selectedIndex; //https://stackoverflow.com/questions/1488907/wpf-combobox-selectionchanged-fires-twice
             MainScreen._overlay._alfStepTwoOverlay.AudiobookComboboxUpdate = false;
             await OnNewAudiobookTask(sender, e);
         }
