@@ -290,7 +290,7 @@ namespace smartALF.ALFSteps
                     ComboBoxItem comboBoxItem = new ComboBoxItem
                     {
                         Content = items[i],
-                        Tag = items[i].ToString().Replace(" dB", "")
+                        Tag = items[i].Replace(" dB", "")
                     };
                     comboBox.Items.Add(comboBoxItem);
                 }

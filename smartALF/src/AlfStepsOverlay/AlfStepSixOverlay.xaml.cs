@@ -157,7 +157,7 @@ namespace smartALF.AlfStepsOverlay
                     myItem.Content = items[i];
                     // Tag keeps just the number, e.g. "50 dB" gives "50", which Decibels parses
                     // through SelectedValuePath="Tag".
-                    myItem.Tag = items[i].ToString().Replace(" dB", "");
+                    myItem.Tag = items[i].Replace(" dB", "");
                     comboBox.Items.Add(myItem);
                 }
                 else
