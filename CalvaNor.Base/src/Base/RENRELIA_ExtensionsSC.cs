@@ -191,7 +191,9 @@ namespace CalvaNor.Base
                     throw new Exception(("SortedDictionary_WithTolerance.get_index error while converting key ({0} [{1}]) in Typ {2}: ").FormatWith(key.ToNullOrTypeName(), key.ToNullOrString(), typeof(TKey)), ex);
                 }
 
-                return this[index];
+                TValue value;
+
+                return TryGetValue(index, out value) ? (object)value : null;
             }
 
             set
@@ -709,7 +711,9 @@ namespace CalvaNor.Base
                     throw new Exception(("SortedGroupDictionary_WithTolerance.get_index error while converting key ({0} [{1}]) in Typ {2}: ").FormatWith(key.ToNullOrTypeName(), key.ToNullOrString(), typeof(TKey)), ex);
                 }
 
-                return this[index];
+                List<TValue> value;
+
+                return TryGetValue(index, out value) ? value : null;
             }
 
             set

@@ -220,8 +220,7 @@ namespace CalvaNor.Base {
         }
 
         /// <summary>
-        /// A key of the wrong type throws a wrapped Exception; an absent key throws
-        /// KeyNotFoundException rather than returning null.
+        /// A key of the wrong type throws a wrapped Exception; an absent key returns null.
         /// </summary>
         [SuppressMessage("Microsoft.Design", "CA1023:IndexersShouldNotBeMultidimensional")]
         object IDictionary.this[object key] {
@@ -233,7 +232,8 @@ namespace CalvaNor.Base {
                 catch (Exception exc) {
                     throw new Exception("Error while converting key ({0} [{1}]) in Typ {2}: ".FormatWith(new object[] { key.ToNullOrTypeName(), key.ToNullOrString(), typeof(TKey) }), exc);
                 }
-                return this[readable_key];
+                TValue value;
+                return TryGetValue(readable_key, out value) ? (object)value : null;
             }
             set {
                 throw new NotSupportedException("ReadOnlySortedDictionary-as-IDictionary.set_Index: As this dictionary is readonly, this set method is not supported."); ;

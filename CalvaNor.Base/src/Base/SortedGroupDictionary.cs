@@ -266,7 +266,8 @@ namespace CalvaNor.Base {
                 catch (Exception exc) {
                     throw new Exception("SortedGroupDictionary.get_index error while converting key ({0} [{1}]) in Typ {2}: ".FormatWith(new object[] { key.ToNullOrTypeName(), key.ToNullOrString(), typeof(TKey) }), exc);
                 }
-                return this[readable_key];
+                List<TValue> value;
+                return TryGetValue(readable_key, out value) ? value : null;
             }
             // The key is cast before the value, so a bad key is reported first. A null value
             // passes the cast and is stored as a null group.
