@@ -131,7 +131,7 @@ namespace CalvaNor.Base
             return _dict.TryGetValue(key, out value);
         }
 
-        public bool IsReadOnly { get { return true; } }
+        public bool IsReadOnly { get { return false; } }
         public bool IsFixedSize { get { return true; } }
 
         #endregion
@@ -655,7 +655,7 @@ namespace CalvaNor.Base
             return _dict.TryGetValue(key, out value);
         }
 
-        public bool IsReadOnly { get { return true; } }
+        public bool IsReadOnly { get { return false; } }
         public bool IsFixedSize { get { return true; } }
 
         #endregion
