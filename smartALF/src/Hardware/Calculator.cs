@@ -2204,15 +2204,15 @@ namespace smartALF.Hardware
                 double ttttt = 0;
                 // A fixed 30-second block, 1,323,000 samples, is generated whatever length is
                 // asked for. Longer requests are filled by repeating it.
-                int RawLengthMs = (int)Math.Round(SampelRate.ToDouble() * 30.0);
+                int RawLengthSamples = (int)Math.Round(SampelRate.ToDouble() * 30.0);
                 // Sample count for the requested length. The output buffer holds one more sample.
                 int RawLength = (int)Math.Round(SampelRate.ToDouble() * (LengthMs.ToDouble() / 1000.0));
                 int SafetyLength = (int)Math.Round(1 / Frequence.ToDouble() * 300 * SampelRate.ToDouble());
 
 
 
-                double[] raw = new double[RawLengthMs + SafetyLength + 1];
-                double[] dSampel = new double[RawLengthMs + SafetyLength + 1];
+                double[] raw = new double[RawLengthSamples + SafetyLength + 1];
+                double[] dSampel = new double[RawLengthSamples + SafetyLength + 1];
 
                 short[] sSampel;
 
@@ -2240,14 +2240,14 @@ namespace smartALF.Hardware
                         FilterHelper.GetCoefficients(Frequence, out dec_0, out dec_1, out dec_2, out dec_3, out dec_4, out dec_5, out dec_6, out dec_7, out dec_8, out dec_9, out dec_10, out dec_11, out dec_12, out dec_13);
 
                         raw.Initialize();
-                        Array.Copy(GetRandoms(RawLengthMs + SafetyLength + 1), raw, RawLengthMs + SafetyLength + 1);
+                        Array.Copy(GetRandoms(RawLengthSamples + SafetyLength + 1), raw, RawLengthSamples + SafetyLength + 1);
                     }
                     catch (Exception ex)
                     {
                         throw new Exception($"Error while preparing filter calculation: ", ex);
                     }
 
-                    for (int indexY = 6; indexY <= RawLengthMs + SafetyLength; indexY++)
+                    for (int indexY = 6; indexY <= RawLengthSamples + SafetyLength; indexY++)
                     {
                         try
                         {
@@ -2270,7 +2270,7 @@ namespace smartALF.Hardware
                         }
                     }
 
-                    for (int indexY = 0; indexY <= RawLengthMs; indexY++)
+                    for (int indexY = 0; indexY <= RawLengthSamples; indexY++)
                     {
                         raw[indexY] = dSampel[indexY + SafetyLength];
                     }
@@ -2284,7 +2284,7 @@ namespace smartALF.Hardware
                         double dX;
                         double dHz = Frequence.ToDouble();
                         double d2PIHz = 2 * System.Math.PI * dHz;
-                        for (indexX = 0; indexX <= RawLengthMs + SafetyLength; indexX++)
+                        for (indexX = 0; indexX <= RawLengthSamples + SafetyLength; indexX++)
                         {
                             dX = indexX / SampelRateDouble;
                             raw[indexX] = 32767 * System.Math.Sin(d2PIHz * dX);
@@ -2300,7 +2300,7 @@ namespace smartALF.Hardware
                 {
                     double dMax = 0;
                     double dfactor = 0;
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         if (System.Math.Abs(raw[indexX]) > dMax)
                         {
@@ -2309,7 +2309,7 @@ namespace smartALF.Hardware
                     }
 
                     dfactor = 32767 / dMax;
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         raw[indexX] = raw[indexX] * dfactor;
                     }
@@ -2335,14 +2335,14 @@ namespace smartALF.Hardware
 
                     double factor = System.Math.Pow(10, PresentationLeveldB / 20);
 
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         raw[indexX] = raw[indexX] * factor;
                     }
 
                     // For requests longer than 30 s, the block is copied in repeated runs until
                     // RawLength is reached. The last run copies only what is left.
-                    if (RawLength > RawLengthMs)
+                    if (RawLength > RawLengthSamples)
                     {
                         int intOldLen = 0;
                         int intActLen = 0;
@@ -2350,7 +2350,7 @@ namespace smartALF.Hardware
 
                         while (true)
                         {
-                            for (int indexX = intOldLen; indexX <= RawLengthMs + intOldLen; indexX++)
+                            for (int indexX = intOldLen; indexX <= RawLengthSamples + intOldLen; indexX++)
                             {
                                 sSampel[indexX] = raw[indexX-intOldLen].RoundToInt16();
                                 intActLen += 1;
@@ -2358,9 +2358,9 @@ namespace smartALF.Hardware
 
                             intOldLen = (RawLength - intActLen);
 
-                            if (intOldLen > RawLengthMs)
+                            if (intOldLen > RawLengthSamples)
                             {
-                                intOldLen = (RawLengthMs * intNewLen);
+                                intOldLen = (RawLengthSamples * intNewLen);
                             }
                             else
                             {
@@ -2407,17 +2407,17 @@ namespace smartALF.Hardware
             try
             {
                 float ttttt=0;
-                int RawLengthMs = (int)Math.Round(SampelRate.ToDouble() * 30.0);
+                int RawLengthSamples = (int)Math.Round(SampelRate.ToDouble() * 30.0);
                 int RawLength = (int)Math.Round(SampelRate.ToDouble() * (LengthMs.ToDouble() / 1000.0));
-                double[] raw = new double[RawLengthMs + 1];
-                double[] dSampel = new double[RawLengthMs + 1];
+                double[] raw = new double[RawLengthSamples + 1];
+                double[] dSampel = new double[RawLengthSamples + 1];
 
                 short[] sSampel;
 
                 try
                 {
                     raw.Initialize();
-                    Array.Copy(GetRandoms(RawLengthMs+ 1), raw, RawLengthMs + 1);
+                    Array.Copy(GetRandoms(RawLengthSamples+ 1), raw, RawLengthSamples + 1);
                 }
                 catch (Exception ex)
                 {
@@ -2428,7 +2428,7 @@ namespace smartALF.Hardware
                 {
                     double dMax = 0;
                     double dfactor = 0;
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         if (System.Math.Abs(raw[indexX]) > dMax)
                         {
@@ -2437,7 +2437,7 @@ namespace smartALF.Hardware
                     }
 
                     dfactor = 32767 / dMax;
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         raw[indexX] = raw[indexX] * dfactor;
                         
@@ -2464,12 +2464,12 @@ namespace smartALF.Hardware
 
                     double factor = System.Math.Pow(10, PresentationLeveldB / 20);
 
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         raw[indexX] = raw[indexX] * factor;
                     }
 
-                    if (RawLength > RawLengthMs)
+                    if (RawLength > RawLengthSamples)
                     {
                         int intOldLen = 0;
                         int intActLen = 0;
@@ -2477,7 +2477,7 @@ namespace smartALF.Hardware
 
                         while (true)
                         {
-                            for (int indexX = intOldLen; indexX <= (RawLengthMs) + intOldLen; indexX++)
+                            for (int indexX = intOldLen; indexX <= (RawLengthSamples) + intOldLen; indexX++)
                             {
                                 sSampel[indexX] = raw[indexX - intOldLen].RoundToInt16();
                                 intActLen += 1;
@@ -2485,9 +2485,9 @@ namespace smartALF.Hardware
 
                             intOldLen = (RawLength - intActLen);
 
-                            if (intOldLen > RawLengthMs)
+                            if (intOldLen > RawLengthSamples)
                             {
-                                intOldLen = (RawLengthMs * intNewLen);
+                                intOldLen = (RawLengthSamples * intNewLen);
                             }
                             else
                             {
@@ -2568,9 +2568,9 @@ namespace smartALF.Hardware
         {
             try
             {
-                // Despite the name, this is a sample count: the tone length plus a ramp on each
-                // side. For example, 1000 ms with 100 ms ramps gives 44100 * 1.2 = 52920 samples.
-                int RawLengthMs = (int)Math.Round(SampelRate.ToDouble() * ((LengthMs.ToDouble() + RampMs.ToDouble() * 2.0) / 1000.0));
+                // The sample count: the tone length plus a ramp on each side. For example, 1000 ms
+                // with 100 ms ramps gives 44100 * 1.2 = 52920 samples.
+                int RawLengthSamples = (int)Math.Round(SampelRate.ToDouble() * ((LengthMs.ToDouble() + RampMs.ToDouble() * 2.0) / 1000.0));
                 // Extra samples, 300 periods of the centre frequency, let the filter settle and
                 // are thrown away afterwards. At 1000 Hz that is 13230 samples, and lower
                 // frequencies need more.
@@ -2578,8 +2578,8 @@ namespace smartALF.Hardware
 
 
 
-                double[] raw = new double[RawLengthMs + SafetyLength + 1];
-                double[] dSampel = new double[RawLengthMs + SafetyLength + 1];
+                double[] raw = new double[RawLengthSamples + SafetyLength + 1];
+                double[] dSampel = new double[RawLengthSamples + SafetyLength + 1];
 
                 short[] sSampel;
 
@@ -2609,7 +2609,7 @@ namespace smartALF.Hardware
                         FilterHelper.GetCoefficients(Frequence, out dec_0, out dec_1, out dec_2, out dec_3, out dec_4, out dec_5, out dec_6, out dec_7, out dec_8, out dec_9, out dec_10, out dec_11, out dec_12, out dec_13);
 
                         raw.Initialize();
-                        Array.Copy(GetRandoms(RawLengthMs + SafetyLength + 1), raw, RawLengthMs + SafetyLength + 1);
+                        Array.Copy(GetRandoms(RawLengthSamples + SafetyLength + 1), raw, RawLengthSamples + SafetyLength + 1);
                     }
                     catch (Exception ex)
                     {
@@ -2618,7 +2618,7 @@ namespace smartALF.Hardware
 
                     // Starts at 6 because every sample uses the six previous inputs and outputs.
                     // The first six outputs stay 0.
-                    for (int indexY = 6; indexY <= RawLengthMs + SafetyLength; indexY++)
+                    for (int indexY = 6; indexY <= RawLengthSamples + SafetyLength; indexY++)
                     {
                         try
                         {
@@ -2639,13 +2639,13 @@ namespace smartALF.Hardware
                         }
                         catch (Exception ex)
                         {
-                            throw new Exception($"Error while calculating filter - at round {indexY} (Sample number {RawLengthMs}, extra data number {SafetyLength}): ", ex);
+                            throw new Exception($"Error while calculating filter - at round {indexY} (Sample number {RawLengthSamples}, extra data number {SafetyLength}): ", ex);
                         }
                     }
 
                     // Drops the settling part, so the tone starts with the filter already in
                     // steady state.
-                    for (int indexY = 0; indexY <= RawLengthMs; indexY++)
+                    for (int indexY = 0; indexY <= RawLengthSamples; indexY++)
                     {
                         raw[indexY] = dSampel[indexY + SafetyLength];
                     }
@@ -2659,7 +2659,7 @@ namespace smartALF.Hardware
                         double dX;
                         double dHz = Frequence.ToDouble();
                         double d2PIHz = 2 * System.Math.PI * dHz;
-                        for (indexX = 0; indexX <= RawLengthMs + SafetyLength; indexX++)
+                        for (indexX = 0; indexX <= RawLengthSamples + SafetyLength; indexX++)
                         {
                             dX = indexX / SampelRateDouble;
                             raw[indexX] = 32767 * System.Math.Sin(d2PIHz * dX);
@@ -2667,7 +2667,7 @@ namespace smartALF.Hardware
                     }
                     catch (Exception ex)
                     {
-                        throw new Exception($"Error while calculating sinus (x = {indexX}, data length {RawLengthMs}, extra length {SafetyLength}): ", ex);
+                        throw new Exception($"Error while calculating sinus (x = {indexX}, data length {RawLengthSamples}, extra length {SafetyLength}): ", ex);
                     }
                 }
 
@@ -2675,7 +2675,7 @@ namespace smartALF.Hardware
                 {
                     double dMax = 0;
                     double dfactor = 0;
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         if (System.Math.Abs(raw[indexX]) > dMax)
                         {
@@ -2687,7 +2687,7 @@ namespace smartALF.Hardware
                     // same peak before the level is applied. An all-zero input would divide by
                     // zero and give NaN samples.
                     dfactor = 32767 / dMax;
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         raw[indexX] = raw[indexX] * dfactor;
                     }
@@ -2703,7 +2703,7 @@ namespace smartALF.Hardware
                 {
                     try
                     {
-                        WriteWav($"RawWavFiles\\{Frequence}_{LengthMs}.wav", raw.Take(RawLengthMs).ToArray());
+                        WriteWav($"RawWavFiles\\{Frequence}_{LengthMs}.wav", raw.Take(RawLengthSamples).ToArray());
                     }
                     catch (Exception ex)
                     {
@@ -2728,7 +2728,7 @@ namespace smartALF.Hardware
                             // applied mirrored at the end, so both edges fade symmetrically.
                             dCur = System.Math.Exp(System.Math.Pow(indexX - dRampLen, 2) / (dRampRadius * -1));
                             raw[indexX] = raw[indexX] * dCur;
-                            raw[RawLengthMs - indexX] = raw[RawLengthMs - indexX] * dCur;
+                            raw[RawLengthSamples - indexX] = raw[RawLengthSamples - indexX] * dCur;
                         }
                     }
                 }
@@ -2737,9 +2737,9 @@ namespace smartALF.Hardware
                     throw new Exception($"Error while calculating ramp: ", ex);
                 }
 
-                // One more sample than RawLengthMs, because the loops below include the index
-                // RawLengthMs.
-                sSampel = new short[RawLengthMs + 1];
+                // One more sample than RawLengthSamples, because the loops below include the index
+                // RawLengthSamples.
+                sSampel = new short[RawLengthSamples + 1];
 
 
                 try
@@ -2755,12 +2755,12 @@ namespace smartALF.Hardware
                     // gives 0.1.
                     double factor = System.Math.Pow(10, PresentationLeveldB / 20);
 
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         raw[indexX] = raw[indexX] * factor;
                     }
 
-                    for (int indexX = 0; indexX <= RawLengthMs; indexX++)
+                    for (int indexX = 0; indexX <= RawLengthSamples; indexX++)
                     {
                         sSampel[indexX] = raw[indexX].RoundToInt16();
                     }
