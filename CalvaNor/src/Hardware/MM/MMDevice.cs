@@ -157,7 +157,7 @@ namespace CalvaNor.Hardware.MM
         // sessions are processed.
         AudioEndpointVolume epvol = this._device.AudioEndpointVolume;
         float vol = float.NaN;
-        float mute = 0f;
+        float oldMasterLevel = 0f;
         if (epvol != null)
         {
           try
@@ -179,10 +179,10 @@ namespace CalvaNor.Hardware.MM
             {
               vol2 = vol;
             }
-            // Despite the name, mute holds the current master level in dB. It becomes the old
-            // value that the new one is compared with.
-            mute = epvol.MasterVolumeLevel;
-            vMaster = new Values<float>(vol2, mute, vs2, ChangeHelper.GetChange<float>(rc));
+            // The current master level in dB becomes the old value that the new one is compared
+            // with.
+            oldMasterLevel = epvol.MasterVolumeLevel;
+            vMaster = new Values<float>(vol2, oldMasterLevel, vs2, ChangeHelper.GetChange<float>(rc));
           }
           catch (Exception ex)
           {
