@@ -231,9 +231,9 @@ namespace smartALF.CustomUserControl.ALFCustomControls
 
         private void PopulateList(String[] list)
         {
-            // Despite the name, this is the second anchor in sorted order, or the only one. Only
-            // the element for that anchor at KU 25 flags a tile to pop.
-            string firstAnchorFrequency = this.anchorList[this.anchorList.Count > 1 ? 1 : 0];
+            // The second anchor in sorted order, or the only one. Only the element for that anchor
+            // at KU 25 flags a tile to pop.
+            string popAnchorFrequency = this.anchorList[this.anchorList.Count > 1 ? 1 : 0];
             bool firstElementPopped = false;
 
             for (int i = 0; i < list.Length; i++)
@@ -252,7 +252,7 @@ namespace smartALF.CustomUserControl.ALFCustomControls
 
                     // At most one tile per element is flagged: the first tile after the check that
                     // is not the anchor itself.
-                    var firstElementPopFlag = !firstElementPopped && KU == 25 && this.AnchorFrequency ==  firstAnchorFrequency && currentElementFrequency != this.AnchorFrequency;
+                    var firstElementPopFlag = !firstElementPopped && KU == 25 && this.AnchorFrequency ==  popAnchorFrequency && currentElementFrequency != this.AnchorFrequency;
                     if (firstElementPopFlag)
                     {
                         firstElementPopped = true;
