@@ -2201,7 +2201,7 @@ namespace smartALF.Hardware
         {
             try
             {
-                double ttttt = 0;
+                double normalization = 0;
                 // A fixed 30-second block, 1,323,000 samples, is generated whatever length is
                 // asked for. Longer requests are filled by repeating it.
                 int RawLengthSamples = (int)Math.Round(SampelRate.ToDouble() * 30.0);
@@ -2316,7 +2316,7 @@ namespace smartALF.Hardware
 
                     // The normalisation gain is returned in dB: 20*log10(32767 / peak). A factor
                     // of 10 gives 20 dB.
-                    ttttt = 20 * System.Math.Log10(dfactor);
+                    normalization = 20 * System.Math.Log10(dfactor);
                 }
                 catch (Exception ex)
                 {
@@ -2388,7 +2388,7 @@ namespace smartALF.Hardware
                     throw new Exception($"Error while attenuating values: ", ex);
                 }
 
-                return new BufferAndNormalization(ttttt, sSampel);
+                return new BufferAndNormalization(normalization, sSampel);
             }
             catch (Exception ex)
             {
@@ -2406,7 +2406,7 @@ namespace smartALF.Hardware
         {
             try
             {
-                float ttttt=0;
+                float normalization=0;
                 int RawLengthSamples = (int)Math.Round(SampelRate.ToDouble() * 30.0);
                 int RawLength = (int)Math.Round(SampelRate.ToDouble() * (LengthMs.ToDouble() / 1000.0));
                 double[] raw = new double[RawLengthSamples + 1];
@@ -2445,7 +2445,7 @@ namespace smartALF.Hardware
 
                     // Here the linear factor 32767 / peak is returned, not a dB value as in the
                     // filtered variant.
-                    ttttt = (float)(dfactor);
+                    normalization = (float)(dfactor);
                 }
                 catch (Exception ex)
                 {
@@ -2515,7 +2515,7 @@ namespace smartALF.Hardware
                     throw new Exception($"Error while attenuating values: ", ex);
                 }
 
-                return new BufferAndNormalization(ttttt, sSampel);
+                return new BufferAndNormalization(normalization, sSampel);
             }
             catch (Exception ex)
             {
