@@ -331,9 +331,9 @@ namespace smartALF.CustomUserControl.SettingsPages
 
             for (int i = 0; i < expandedCount; i++)
             {
-                var test = (this.FindName(string.Format("Anchor{0}ComboBox_expanded", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
-                expandedAnchors[i] = test.Tag.ToString();
-                originalSettings.anchors_expanded[i] = test.Tag.ToString();
+                var selectedItem = (this.FindName(string.Format("Anchor{0}ComboBox_expanded", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
+                expandedAnchors[i] = selectedItem.Tag.ToString();
+                originalSettings.anchors_expanded[i] = selectedItem.Tag.ToString();
             }
             // The anchor list is replaced with a new read-only collection instead of being edited
             // in place.
@@ -346,9 +346,9 @@ namespace smartALF.CustomUserControl.SettingsPages
                 string[] reducedAnchors = new string[reducedCount];
                 for (int i = 0; i < reducedCount; i++)
                 {
-                    var test = (this.FindName(string.Format("Anchor{0}ComboBox_reduced", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
-                    reducedAnchors[i] = test.Tag.ToString();
-                    originalSettings.anchors_reduced[i] = test.Tag.ToString();
+                    var selectedItem = (this.FindName(string.Format("Anchor{0}ComboBox_reduced", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
+                    reducedAnchors[i] = selectedItem.Tag.ToString();
+                    originalSettings.anchors_reduced[i] = selectedItem.Tag.ToString();
                 }
                 ALFPage.Instance._anchors_reduced = new System.Collections.ObjectModel.ReadOnlyCollection<string>(reducedAnchors);
             }
@@ -387,9 +387,9 @@ namespace smartALF.CustomUserControl.SettingsPages
 
             for (int i = 0; i < expandedCount; i++)
             {
-                var test = (this.FindName(string.Format("Anchor{0}ComboBox_expanded", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
-                expandedAnchors[i] = test.Tag.ToString();
-                originalSettings.anchors_expanded[i] = test.Tag.ToString();
+                var selectedItem = (this.FindName(string.Format("Anchor{0}ComboBox_expanded", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
+                expandedAnchors[i] = selectedItem.Tag.ToString();
+                originalSettings.anchors_expanded[i] = selectedItem.Tag.ToString();
             }
             ALFPage.Instance._anchors_expanded = new System.Collections.ObjectModel.ReadOnlyCollection<string>(expandedAnchors);
 
@@ -400,9 +400,9 @@ namespace smartALF.CustomUserControl.SettingsPages
                 string[] reducedAnchors = new string[reducedCount];
                 for (int i = 0; i < reducedCount; i++)
                 {
-                    var test = (this.FindName(string.Format("Anchor{0}ComboBox_reduced", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
-                    reducedAnchors[i] = test.Tag.ToString();
-                    originalSettings.anchors_reduced[i] = test.Tag.ToString();
+                    var selectedItem = (this.FindName(string.Format("Anchor{0}ComboBox_reduced", i + 1)) as ComboBox).SelectedItem as System.Windows.Controls.ComboBoxItem;
+                    reducedAnchors[i] = selectedItem.Tag.ToString();
+                    originalSettings.anchors_reduced[i] = selectedItem.Tag.ToString();
                 }
                 ALFPage.Instance._anchors_reduced = new System.Collections.ObjectModel.ReadOnlyCollection<string>(reducedAnchors);
             }
