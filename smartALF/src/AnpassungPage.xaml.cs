@@ -266,11 +266,11 @@ namespace smartALF
             var anpassungResultsItem = new AnpassungResultsItem(SelectedButtonIndex * 30 + 5) { Margin = new Thickness(23, 15, 48, 15) };
             // Local copies are captured so the delete handler keeps the row and index that applied
             // when it was made, even after the static fields change.
-            var temp = ItemOfSelectedButtonIndex;
-            var temp1 = SelectedButtonIndex;
+            var selectedItem = ItemOfSelectedButtonIndex;
+            var selectedIndex = SelectedButtonIndex;
             anpassungResultsItem.DeleteButton.Click += (sender2, args) =>
             {
-                temp.ResultsItemDeleteButton_Click(temp1, temp);
+                selectedItem.ResultsItemDeleteButton_Click(selectedIndex, selectedItem);
             };
             anpassungResultsItem.InfoButton.Click += InfoButtonOnClick;
             // Replaces the child at the selected position in place, so the other rows keep their
