@@ -116,6 +116,15 @@ namespace Program.Tests
             Assert.Equal(-7.5f, CalibratorPublic.GetCalValue(1000, Enm_Side.Left));
         }
 
+        [Fact]
+        public void RemoteCalibration_PushOfVersion101_DeletesRevoloudCopy_ThenTakesNewRevoloudValues()
+        {
+            Load(CalibrationImage(structVer: 101, withRevoloud: false));
+            Assert.Equal("SMA_PUSH;OK;Old StructVer: RevoloudCalibrationdata deleted^", Send("SMA_PUSH"));
+            Assert.Equal("SMA_SET_FDATA;OK^", Send("SMA_SET_FDATA;WAV;00.wav;-6;-6;*;*;*"));
+            Assert.Equal(-6f, CalibratorPublic.GetCalValue_Revoloud(Enm_Side.Left));
+        }
+
         [Theory]
         [InlineData("signature")]
         [InlineData("size")]

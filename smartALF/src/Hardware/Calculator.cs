@@ -1119,6 +1119,18 @@ namespace smartALF.Hardware
                     }
                 }
 
+                // After DeleteRevoloudData the revoloud entry is an empty slot: new revoloud values
+                // take the first empty slot again, as ReadCalibrationData does for old data.
+                if (frequencyHz == DUMMY_FREQUENCY__REVOLOUD)
+                {
+                    int emptyIndex = Array.FindIndex(_calibrationData, cal => cal.IsDefault);
+                    if (emptyIndex != -1)
+                    {
+                        _calibrationData[emptyIndex].Frequency = DUMMY_FREQUENCY__REVOLOUD;
+                        return emptyIndex;
+                    }
+                }
+
                 throw new NotSupportedException($"No calibration data for {frequencyHz} Hz");
             }
 
