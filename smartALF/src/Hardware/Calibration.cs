@@ -491,8 +491,6 @@ namespace smartALF.Hardware
         /// <summary>Startet eine Kalibrier-Wiedergabe und meldet sie in <see cref="_currentPlayback"/> an.</summary>
         private static void StartPlayback(object provider, Enm_Gain gain, int lengthMs, string description, bool usePlayLock)
         {
-            FTDIHelper.BitMaskHelper.SetGain(gain);
-
             var device = Player.GetWaveDevice();
             var playback = new CalibrationPlayback { Device = device, EndCts = new CancellationTokenSource(), Description = description };
 
@@ -517,6 +515,9 @@ namespace smartALF.Hardware
                         throw new InvalidOperationException("Die Soundkarte ist durch eine andere Wiedergabe belegt (PlayLock).");
                     playback.PlayLockNumber = PlayLock.Lock();
                 }
+
+                // Verstaerkung erst nach dem PlayLock setzen - eine noch laufende Wiedergabe behaelt ihren Pegel
+                FTDIHelper.BitMaskHelper.SetGain(gain);
 
                 // Play() laeuft ausserhalb von lock (_playbackLock), sonst droht eine Verklemmung mit den
                 // Event-Handlern des Soundkarten-Threads. _currentPlayback wird vorher gesetzt, erst dann

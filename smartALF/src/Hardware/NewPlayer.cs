@@ -172,9 +172,6 @@ namespace smartALF.Hardware
                 _nextPlayNo++;
                 ALFLogger.Log($"Player.Play No. {playNo}: For {lengthMs} ms [{description}] - Preparing ....");
 
-                // One hardware gain applies to the whole playback, which is why binaural data is
-                // calculated for a common gain.
-                BitMaskHelper.SetGain(gain);
                 using (var waveDevice = GetWaveDevice())
                 {
                     if (sampleOrWaveProvider is ISampleProvider sampleProvider)
@@ -210,6 +207,11 @@ namespace smartALF.Hardware
                         }
 
                         ALFLogger.Log($"Player.Play No. {playNo}: Beginning to play ...");
+
+                        // One hardware gain applies to the whole playback, which is why binaural
+                        // data is calculated for a common gain. It is set under the play lock, so a
+                        // sound that is still playing keeps its level.
+                        BitMaskHelper.SetGain(gain);
 
                         try
                         {
