@@ -130,11 +130,11 @@ namespace smartALF.CustomUserControl
             "ou souhaitez-vous conserver les fréquences d'ancrage actuelles et continuer la mesure en cours (\"Annuler\") ?");
         public static readonly LanguageTxt setAnchorTitle = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "Ankerfrequenzen Ändern", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
         /// <summary>
-        /// The German text is a format string with four placeholders, {0} to {3}. Whoever formats
-        /// it must pass at least four arguments, or string.Format throws a FormatException.
+        /// Each text is a format string with four placeholders, {0} to {3}. Whoever formats it
+        /// must pass at least four arguments, or string.Format throws a FormatException.
         /// </summary>
-        public static readonly LanguageTxt infoText = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "Version:{0}\n\nHardware: {1}\n\nKopfhörer links: {2}\nKopfhörer rechts: {3}", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
-        public static readonly LanguageTxt infoTitle = new LanguageTxt("cambio de frecuencias de anclaje", "changing anchor frequencies", "smartALF Info", "Modifica delle frequenze di ancoraggio", "Modifier les fréquences d'ancrage");
+        public static readonly LanguageTxt infoText = new LanguageTxt("Versión:{0}\n\nHardware: {1}\n\nAuricular izquierdo: {2}\nAuricular derecho: {3}", "Version:{0}\n\nHardware: {1}\n\nLeft earphone: {2}\nRight earphone: {3}", "Version:{0}\n\nHardware: {1}\n\nKopfhörer links: {2}\nKopfhörer rechts: {3}", "Versione:{0}\n\nHardware: {1}\n\nCuffia sinistra: {2}\nCuffia destra: {3}", "Version:{0}\n\nMatériel: {1}\n\nÉcouteur gauche: {2}\nÉcouteur droit: {3}");
+        public static readonly LanguageTxt infoTitle = new LanguageTxt("smartALF Información", "smartALF Info", "smartALF Info", "smartALF Informazioni", "smartALF Infos");
         public static readonly LanguageTxt saveSuccessfully = new LanguageTxt("¡La configuración se ha guardado correctamente!", "The settings have been saved successfully!", "Die Einstellungen wurden erfolgreich gespeichert!", "Le impostazioni sono state salvate correttamente!", "Les paramètres ont été enregistrés avec succès!");
         public static readonly LanguageTxt connect = new LanguageTxt("Conectar", "Connect", "Verbinden", "Connetti", "Connecter");
 
