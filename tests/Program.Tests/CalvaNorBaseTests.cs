@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using CalvaNor.Base;
 using CalvaNor.ConfigData;
 using CalvaNor.FaçadeHelper;
@@ -40,6 +42,24 @@ namespace Program.Tests
                 result = "refused";
             }
             AppDomain.CurrentDomain.SetData("result", result + "|" + ConfigHelper.Soundcards_1.Length);
+        }
+
+        private static void LogAfterAFailedWrite()
+        {
+            ConfigHelper.Init(Enm_Ex.throw_exception, new ConfigHelperData_OneSoundcard { Possible_First_Soundcards = new[] { Card1 } });
+            SCLogger.Log("first line");
+            // The writer fails once, as on a disk error: the next line is lost and the writer dropped
+            ((IDisposable)typeof(SCLogger).GetField("_writer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Dispose();
+            SCLogger.Log("lost line");
+            SCLogger.Log("line after the failure");
+            string path = (string)typeof(SCLogger).GetField("LOGFILE_PATH", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            AppDomain.CurrentDomain.SetData("result", File.ReadAllText(path).Contains("line after the failure"));
+        }
+
+        [Fact]
+        public void SCLogger_writes_again_after_a_failed_write()
+        {
+            Assert.Equal(true, IsolatedDomain.Run(LogAfterAFailedWrite));
         }
 
         [Fact]

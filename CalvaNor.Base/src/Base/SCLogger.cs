@@ -148,14 +148,14 @@ namespace CalvaNor.Base
             {
                 try
                 {
+                    if (_writer == null)
+                    {
+                        _writer = new LogWriter();
+                    }
                     // One-time setup on the first message. _init is set before the header lines
                     // are written, so a failure there does not trigger the setup again.
                     if (!_init)
                     {
-                        if (_writer == null)
-                        {
-                            _writer = new LogWriter();
-                        }
                         _init = true;
                         string versionStr = null;
                         try
