@@ -176,7 +176,7 @@ namespace CalvaNor.Base {
 
         [SuppressMessage("Microsoft.Design", "CA1065:DoNotRaiseExceptionsInUnexpectedLocations", Justification = "WRONG!")]
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> entry) {
-            _dict.Add(entry.Key, entry.Value);
+            throw new NotSupportedException("ReadOnlySortedDictionary-as-ICollection<KeyValuePair<TKey,TValue>>.Add: As this dictionary is readonly, this set method is not supported.");
         }
 
         /// <summary>
