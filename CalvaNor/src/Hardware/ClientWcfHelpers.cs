@@ -421,9 +421,9 @@ namespace CalvaNor.Hardware
           {
             SCLogger.Log($"Effects_WcfClient.HeartbeatIntervalPassed: Error finishing timer after {nameof(EndpointNotFoundException)} (server failure): {eFinal.FullMessage_ForLog()}.");
           }
+          EffectsClientHelper.CloseServerProcess();
         }
       }
-      EffectsClientHelper.CloseServerProcess();
     }
     #endregion
 
