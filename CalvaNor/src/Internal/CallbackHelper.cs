@@ -131,9 +131,9 @@ namespace CalvaNor.Internal
       catch (Exception ee) { throw new Exception("NumberExtensions.ToUInt error: Cannot convert \"{0}\": ".FormatWith(str), ee); }
     }
 
-    public static double ToULong(this string str)
+    public static ulong ToULong(this string str)
     {
-      try { return (double)Convert.ToUInt64(str, CultureInfo.InvariantCulture); }
+      try { return Convert.ToUInt64(str, CultureInfo.InvariantCulture); }
       catch (Exception ee) { throw new Exception("NumberExtensions.ToULong error: Cannot convert \"{0}\": ".FormatWith(str), ee); }
     }
 
