@@ -196,16 +196,25 @@ namespace CalvaNor.MainComponent
         // Start new volume-set-operation:
         volOp = new SetSoundcardVolume(soundcardNumber, volumePercent);
         // Only 1 or 2 reach this point; the else branch is therefore soundcard 2.
+        SetSoundcardVolume replaced_setOp;
         lock (_setOpLock)
         {
           if (soundcardNumber == 1)
           {
+            replaced_setOp = _setOp_soundcard_1;
             _setOp_soundcard_1 = volOp;
           }
           else
           {
+            replaced_setOp = _setOp_soundcard_2;
             _setOp_soundcard_2 = volOp;
           }
+        }
+        // A concurrent start may have stored its operation since existing_setOp was read; the new
+        // operation replaces it, so it is finished here before the new one starts.
+        if (replaced_setOp != null && replaced_setOp != existing_setOp)
+        {
+          replaced_setOp.Finish("Soundcard no. {0}: New volume setting operation to {1} % replaces operation to {2} %.".FormatWith(soundcardNumber, volumePercent, replaced_setOp.VolumePercent), finish_because_other_set_volume_operation_is_now_running: true, waiting: true);
         }
         volOp.Start();
       }
