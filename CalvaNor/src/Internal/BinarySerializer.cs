@@ -134,7 +134,8 @@ namespace CalvaNor.Internal
 					}
 					else if (elementType == typeof(bool))
 					{
-						elemenTotalSize = length;
+						// For a bool array length is the element count: each element takes 1 byte.
+						elemenTotalSize = field.FieldType.IsArray ? 1 : length;
 					}
 					else if (elementType == typeof(string))
 					{
@@ -456,26 +457,28 @@ namespace CalvaNor.Internal
 				}
 				else if (elemenType == typeof(bool))
 				{
-					// Any nonzero value in the chosen width reads as true.
-					if (fieldData.FieldLengthBytes == 1)
+					// Any nonzero value in the chosen width reads as true; an array element takes
+					// its share of the array's bytes.
+					Int32 boolLengthBytes = forArrayElement ? fieldData.FieldLengthBytes / fieldData.Length : fieldData.FieldLengthBytes;
+					if (boolLengthBytes == 1)
 					{
 						return binaryData[index] != 0;
 					}
-					else if (fieldData.FieldLengthBytes == 2)
+					else if (boolLengthBytes == 2)
 					{
 						return BitConverter.ToInt16(binaryData, index) != 0;
 					}
-					else if (fieldData.FieldLengthBytes == 4)
+					else if (boolLengthBytes == 4)
 					{
 						return BitConverter.ToInt32(binaryData, index) != 0;
 					}
-					else if (fieldData.FieldLengthBytes == 8)
+					else if (boolLengthBytes == 8)
 					{
 						return BitConverter.ToInt64(binaryData, index) != 0;
 					}
 					else
 					{
-						throw new NotSupportedException($"The given bool field length of {fieldData.FieldLengthBytes} bytes is not supported - possible lengths: 1, 2, 4 oder 8.");
+						throw new NotSupportedException($"The given bool field length of {boolLengthBytes} bytes is not supported - possible lengths: 1, 2, 4 oder 8.");
 					}
 				}
 				else if (elemenType == typeof(string))
@@ -653,27 +656,28 @@ namespace CalvaNor.Internal
 				else if (elemenType == typeof(bool))
 				{
 					Boolean bWert = (Boolean)obj;
-					if (fieldData.FieldLengthBytes == 1)
+					Int32 boolLengthBytes = forArrayElement ? fieldData.FieldLengthBytes / fieldData.Length : fieldData.FieldLengthBytes;
+					if (boolLengthBytes == 1)
 					{
 						// True is written as 1 in the chosen width and false as 0, the inverse of
 						// the nonzero test used when reading.
 						return new byte[] { bWert ? (byte)1 : (byte)0 };
 					}
-					else if (fieldData.FieldLengthBytes == 2)
+					else if (boolLengthBytes == 2)
 					{
 						return BitConverter.GetBytes((Int16)(bWert ? 1 : 0));
 					}
-					else if (fieldData.FieldLengthBytes == 4)
+					else if (boolLengthBytes == 4)
 					{
 						return BitConverter.GetBytes(bWert ? (Int32)1 : (Int32)0);
 					}
-					else if (fieldData.FieldLengthBytes == 8)
+					else if (boolLengthBytes == 8)
 					{
 						return BitConverter.GetBytes((bWert ? (Int64)1 : (Int64)0));
 					}
 					else
 					{
-						throw new NotSupportedException($"The given bool field length of {fieldData.FieldLengthBytes} bytes is not supported - possible lengths: 1, 2, 4 or 8.");
+						throw new NotSupportedException($"The given bool field length of {boolLengthBytes} bytes is not supported - possible lengths: 1, 2, 4 or 8.");
 					}
 				}
 				else if (elemenType == typeof(string))
